@@ -1,0 +1,233 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using System.Collections.Generic;
+
+public class StageBuilder : MonoBehaviour 
+{
+    private string filepath;
+    private List<float> arrXpos;
+    private List<string> arrMap;
+    private List<string> arrOrn;
+    private Rect rectText;
+    private Rect rectButton;
+    private bool buttonEvent;
+    
+    // Use this for initialization
+	void Start () 
+    {
+        arrXpos = new List<float>();
+        arrMap = new List<string>();
+        arrOrn = new List<string>();
+        rectText = new Rect(10, 10, 200, 20);
+        rectButton = new Rect(230, 10, 50, 20);
+        buttonEvent = false;
+        filepath = string.Empty;
+        this.CollectTileX();    
+        this.CreateLines();
+        this.PositOrnamentPoint();
+    }
+	
+	// Update is called once per frame
+	void Update () {	
+	}
+
+    //--- gathers the x positions of all the tiles in the scene, sorted
+    void CollectTileX() 
+    {
+        Transform[] objects = Object.FindObjectsOfType<Transform>();
+
+        foreach (Transform obj in objects)
+        {
+            if (obj.transform.parent == null && obj.name.Substring(0, 3) != "orn" &&
+                obj.tag == "Untagged")
+            {
+
+                if (obj.transform.position.x >= 0)
+                {
+                    arrXpos.Add(obj.transform.position.x);           
+                }    
+            }
+        }
+
+        arrXpos = arrXpos.OrderBy(x => x).ToList();
+   }
+    //--- helper function to round the position if passed
+    private void RoundPosition(Transform myObj) 
+    {
+        int x = (int)myObj.position.x;
+        int y = (int)myObj.position.y;
+        int z = (int)myObj.position.z;
+
+        int u = x % 10;
+        int v = y % 10;
+        int w = z % 10;        
+
+
+        if (u < 5)
+        {
+            x -= u;
+        }
+        else 
+        {
+            x += (10 - u);
+        }
+
+        if (v < 5)
+        {
+            y -= v;
+        }
+        else 
+        {
+            y += (10 - v);
+        }
+
+        if (w < 5)
+        {
+            z -= w;
+        }
+        else 
+        {
+            z += (10 - w);
+        }
+
+        myObj.position = new Vector3((float)x, (float)y, (float)z);
+    }
+
+    void CreateLines() 
+    {
+        Transform[] objects = Object.FindObjectsOfType<Transform>();
+
+       for (int j = 0; j < arrXpos.Count; j++ )
+       {
+           foreach (Transform obj in objects)
+           {
+               if (obj.position.x == arrXpos[j] &&
+                       obj.tag == "Untagged" &&
+                       obj.transform.parent == null)
+               {
+                   this.RoundPosition(obj);
+                   string theName = obj.name + ";" + obj.transform.position.x + ";" + obj.transform.position.z + ";" + obj.transform.position.y;
+                   arrMap.Add(theName);
+               }
+           }
+       }
+    }
+
+
+    List<Transform> GrabChildren(Transform myObj) 
+    {
+        List<Transform> listChildCollider = new List<Transform>();
+
+        int childAmount = myObj.childCount;
+
+        for (int i = 0; i < childAmount; i++)
+        {
+            Transform child = myObj.GetChild(i);
+            if (child.name.Substring(0, 4).ToUpper() == "COLL")
+            {
+                listChildCollider.Add(child);
+            }
+        }
+
+        return listChildCollider;
+    }
+    //---
+    void PositOrnamentPoint() 
+    {
+        Transform[] objects = Object.FindObjectsOfType<Transform>();
+
+        foreach (Transform obj in objects)
+        {
+            float dist = -1;
+            float dist2 = -1;
+            Transform closestObj = null;
+            Transform finalObjCollider = null;
+            
+            if (obj.name.Substring(0, 3).ToUpper() == "ORN")
+            { 
+                foreach (Transform obj2 in objects)
+                {
+                    if (obj2.parent == null && 
+                        obj2.name.Substring(0,3).ToUpper() != "ORN") 
+                    {          
+                        if (obj2.position.x >= 0 &&
+                            obj2.tag == "Untagged")
+                        {
+                            float distTemp = Vector3.Distance(obj2.position, obj.position);
+                            if (dist == -1)
+                            {
+                                dist = distTemp;
+                                closestObj = obj2;
+                            }
+                            else if (distTemp < dist)
+                            {
+                                dist = distTemp;
+                                closestObj = obj2;
+                            }                 
+                        }
+                    }
+                }
+
+                List<Transform> lstChild = this.GrabChildren(closestObj);
+
+                if (lstChild != null && lstChild.Count > 0) 
+                {
+                    foreach (Transform child in lstChild)
+                    {
+                        float dist2Temp = Vector3.Distance(child.position, obj.position);
+                        if (dist2 == -1)
+                        {
+                            dist2 = dist2Temp;
+                            finalObjCollider = child;
+                        }
+                        else if (dist2Temp < dist2)
+                        {
+                            dist2 = dist2Temp;
+                            finalObjCollider = child;     
+                        }
+                    }                
+                }
+
+                if (obj != null && closestObj != null && finalObjCollider != null)
+                {
+                    string theName = obj.name + ";" + closestObj.name + ";" + finalObjCollider.name;
+                    arrOrn.Add(theName);
+
+                }
+            }
+        }
+    }
+
+    void OutputFile() {
+        if (File.Exists(filepath))
+        {
+            File.Delete(filepath);
+        }
+        using (StreamWriter outputFile = new StreamWriter(filepath)) 
+        {
+            foreach (string line in arrMap)
+            {
+                outputFile.WriteLine(line);   
+            }
+
+            outputFile.WriteLine("\n\n");
+
+            foreach (string line in arrOrn)
+            {
+                outputFile.WriteLine(line);
+            }
+        }    
+    }
+
+    void OnGUI()
+    {
+        filepath = GUI.TextField(rectText, filepath);
+        buttonEvent = GUI.Button(rectButton, "Create");
+        if (buttonEvent)
+        {
+            OutputFile();
+            buttonEvent = false;
+        }
+    }
+}
