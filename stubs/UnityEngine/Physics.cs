@@ -1,0 +1,200 @@
+// Stand-in for Unity's physics (UnityEngine): plain rigid bodies integrated each fixed step, box
+// colliders as oriented world-space boxes, trigger messages and raycasts.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    [Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
+        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
+        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+    }
+    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+
+    public class Rigidbody : Component
+    {
+        public float mass = 1f;
+        public float drag;
+        public float angularDrag = 0.05f;
+        public Vector3 velocity;
+        public Vector3 angularVelocity;
+        public bool useGravity = true;
+        public bool isKinematic;
+        public RigidbodyConstraints constraints;
+        public Vector3 centerOfMass;
+        internal Vector3 force;
+        public void AddForce(Vector3 f) => AddForce(f, ForceMode.Force);
+        public void AddForce(Vector3 f, ForceMode mode)
+        {
+            switch (mode)
+            {
+                case ForceMode.Force: force += f; break;
+                case ForceMode.Acceleration: force += f * mass; break;
+                case ForceMode.Impulse: velocity += f / mass; break;
+                case ForceMode.VelocityChange: velocity += f; break;
+            }
+        }
+        public void AddRelativeForce(Vector3 f) => AddForce(transform.rotation * f);
+        public void AddRelativeForce(Vector3 f, ForceMode mode) => AddForce(transform.rotation * f, mode);
+        public void MovePosition(Vector3 p) => transform.position = p;
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled = true;
+        public bool isTrigger;
+        public Rigidbody attachedRigidbody
+        {
+            get { for (Transform t = transform; t != null; t = t.parent) { var rb = t.GetComponent<Rigidbody>(); if (rb != null) return rb; } return null; }
+        }
+        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        internal virtual bool Raycast(Ray ray, float max, out float distance) { distance = 0; return false; }
+        internal virtual bool Contains(Vector3 p) => false;
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center = Vector3.zero;
+        public Vector3 size = Vector3.one;
+        Vector3 Half => Renderer.Abs(Vector3.Scale(size, transform.lossyScale)) * 0.5f;
+        Vector3 WorldCenter => transform.TransformPoint(center);
+        Vector3 ToLocal(Vector3 p) => Quaternion.Inverse(transform.rotation) * (p - WorldCenter);
+        public override Bounds bounds
+        {
+            get
+            {
+                Vector3 h = Half, e = Vector3.zero;
+                Quaternion r = transform.rotation;
+                foreach (Vector3 axis in new[] { Vector3.right * h.x, Vector3.up * h.y, Vector3.forward * h.z })
+                    e += Renderer.Abs(r * axis);
+                return new Bounds(WorldCenter, e * 2f);
+            }
+        }
+        internal override bool Contains(Vector3 p)
+        {
+            Vector3 l = ToLocal(p), h = Half;
+            return Math.Abs(l.x) <= h.x && Math.Abs(l.y) <= h.y && Math.Abs(l.z) <= h.z;
+        }
+        /// <summary>Slab test in the box's own frame.</summary>
+        internal override bool Raycast(Ray ray, float max, out float distance)
+        {
+            distance = 0;
+            Quaternion inv = Quaternion.Inverse(transform.rotation);
+            Vector3 o = ToLocal(ray.origin), d = inv * ray.direction, h = Half;
+            float tmin = 0f, tmax = max;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Math.Abs(d[i]) < 1e-8f) { if (Math.Abs(o[i]) > h[i]) return false; continue; }
+                float t1 = (-h[i] - o[i]) / d[i], t2 = (h[i] - o[i]) / d[i];
+                if (t1 > t2) (t1, t2) = (t2, t1);
+                tmin = Math.Max(tmin, t1); tmax = Math.Min(tmax, t2);
+                if (tmin > tmax) return false;
+            }
+            distance = tmin;
+            return true;
+        }
+    }
+
+    public struct Ray
+    {
+        public Vector3 origin, direction;
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+        public Vector3 GetPoint(float d) => origin + direction * d;
+    }
+
+    public struct RaycastHit
+    {
+        public float distance;
+        public Vector3 point;
+        public Collider collider;
+        public Transform transform => collider?.transform;
+    }
+
+    public static class Physics
+    {
+        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+        static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+        static IEnumerable<Collider> Colliders() =>
+            Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled);
+
+        public static bool Raycast(Ray ray, out RaycastHit hit) => Raycast(ray, out hit, float.PositiveInfinity);
+        /// <summary>The nearest solid or trigger collider the ray meets, skipping one that holds the ray's start.</summary>
+        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
+        {
+            hit = new RaycastHit { distance = float.PositiveInfinity };
+            foreach (Collider c in Colliders())
+            {
+                if (c.isTrigger || c.Contains(ray.origin)) continue;
+                if (c.Raycast(ray, maxDistance, out float d) && d < hit.distance)
+                    hit = new RaycastHit { distance = d, point = ray.GetPoint(d), collider = c };
+            }
+            return hit.collider != null;
+        }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) => Raycast(new Ray(origin, direction), out _, maxDistance);
+
+        static bool Overlap(Bounds a, Bounds b) =>
+            Math.Abs(a.center.x - b.center.x) * 2 <= a.size.x + b.size.x &&
+            Math.Abs(a.center.y - b.center.y) * 2 <= a.size.y + b.size.y &&
+            Math.Abs(a.center.z - b.center.z) * 2 <= a.size.z + b.size.z;
+
+        /// <summary>One fixed step: forces and gravity, moves, pushes bodies up out of solid boxes, trigger messages.</summary>
+        internal static void Simulate(float dt)
+        {
+            var bodies = Engine.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Rigidbody>()).Where(b => b != null).ToList();
+            if (bodies.Count == 0) { touching.Clear(); return; }
+            List<Collider> all = Colliders().ToList();
+            var now = new HashSet<(Collider, Collider)>();
+            foreach (Rigidbody rb in bodies)
+            {
+                if (!rb.isKinematic)
+                {
+                    Vector3 a = rb.force / rb.mass + (rb.useGravity ? gravity : Vector3.zero);
+                    rb.velocity = (rb.velocity + a * dt) * Math.Max(0f, 1f - rb.drag * dt);
+                    if ((rb.constraints & RigidbodyConstraints.FreezePositionX) != 0) rb.velocity.x = 0;
+                    if ((rb.constraints & RigidbodyConstraints.FreezePositionY) != 0) rb.velocity.y = 0;
+                    if ((rb.constraints & RigidbodyConstraints.FreezePositionZ) != 0) rb.velocity.z = 0;
+                    rb.transform.position += rb.velocity * dt;
+                }
+                rb.force = Vector3.zero;
+                Collider own = rb.GetComponent<Collider>();
+                if (own == null || !own.enabled) continue;
+                if (!rb.isKinematic) PushOut(rb, own, all);
+                Bounds ob = own.bounds;
+                foreach (Collider c in all)
+                {
+                    if (c == own || !(c.isTrigger || own.isTrigger) || c.attachedRigidbody == rb) continue;
+                    if (!Overlap(ob, c.bounds)) continue;
+                    now.Add((own, c));
+                    if (touching.Contains((own, c))) continue;
+                    foreach (MonoBehaviour m in own.gameObject.GetComponents<MonoBehaviour>()) Engine.Send(m, "OnTriggerEnter", c);
+                    if (Object.Alive(c)) foreach (MonoBehaviour m in c.gameObject.GetComponents<MonoBehaviour>()) Engine.Send(m, "OnTriggerEnter", own);
+                }
+            }
+            touching.Clear();
+            touching.UnionWith(now);
+        }
+
+        /// <summary>A body whose bottom sank into a solid box is lifted onto its top, and stops falling.</summary>
+        static void PushOut(Rigidbody rb, Collider own, List<Collider> all)
+        {
+            Bounds ob = own.bounds;
+            Vector3 bottom = new Vector3(ob.center.x, ob.min.y, ob.center.z);
+            foreach (Collider c in all)
+            {
+                if (c.isTrigger || c == own || c.attachedRigidbody == rb || !c.Contains(bottom)) continue;
+                var down = new Ray(new Vector3(bottom.x, c.bounds.max.y + 1f, bottom.z), Vector3.down);
+                if (!c.Raycast(down, float.PositiveInfinity, out float d)) continue;
+                float lift = down.GetPoint(d).y - bottom.y;
+                if (lift <= 0) continue;
+                rb.transform.position += new Vector3(0, lift, 0);
+                if (rb.velocity.y < 0) rb.velocity.y = 0;
+                bottom.y += lift;
+            }
+        }
+    }
+}
