@@ -86,12 +86,15 @@ namespace UnityEngine
             Time.deltaTime = Time.frameDelta * Time.timeScale;
             Time.time += Time.deltaTime;
             StartPending();
+            float frameDeltaTime = Time.deltaTime;
             while (fixedTime + Time.fixedDeltaTime <= Time.time)
             {
                 fixedTime += Time.fixedDeltaTime;
+                Time.deltaTime = Time.fixedDeltaTime;
                 Physics.Simulate(Time.fixedDeltaTime);
                 foreach (MonoBehaviour b in behaviours.ToArray()) if (Runs(b) && b.started) Send(b, "FixedUpdate");
             }
+            Time.deltaTime = frameDeltaTime;
             foreach (MonoBehaviour b in behaviours.ToArray()) if (Runs(b) && b.started) Send(b, "Update");
             RunCoroutines(false);
             foreach (MonoBehaviour b in behaviours.ToArray()) if (Runs(b) && b.started) Send(b, "LateUpdate");
@@ -309,24 +312,18 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> pendingDown = new HashSet<KeyCode>(), pendingUp = new HashSet<KeyCode>();
         public static Vector3 acceleration => Vector3.zero;
         public static bool GetKey(KeyCode k) => held.Contains(k);
         public static bool GetKeyDown(KeyCode k) => down.Contains(k);
         public static bool GetKeyUp(KeyCode k) => up.Contains(k);
-        /// <summary>The host presses or releases a key; GetKeyDown/GetKeyUp answer true in the next frame.</summary>
+        /// <summary>The host presses or releases a key between frames; GetKeyDown/GetKeyUp answer true in the next frame.</summary>
         public static void SetKey(KeyCode k, bool pressed)
         {
-            if (pressed && held.Add(k)) pendingDown.Add(k);
-            if (!pressed && held.Remove(k)) pendingUp.Add(k);
+            if (pressed && held.Add(k)) down.Add(k);
+            if (!pressed && held.Remove(k)) up.Add(k);
         }
-        internal static void EndFrame()
-        {
-            down.Clear(); up.Clear();
-            down.UnionWith(pendingDown); up.UnionWith(pendingUp);
-            pendingDown.Clear(); pendingUp.Clear();
-        }
-        internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); pendingDown.Clear(); pendingUp.Clear(); }
+        internal static void EndFrame() { down.Clear(); up.Clear(); }
+        internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); }
     }
 
     public static class Screen

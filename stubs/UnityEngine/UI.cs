@@ -41,17 +41,19 @@ namespace UnityEngine
     public class CanvasRenderer : Component
     {
         float alpha = 1f, fadeFrom, fadeTo = 1f, fadeStart, fadeDuration;
+        bool realTime;
+        float Now => realTime ? Time.realtimeSinceStartup : Time.time;
         public float GetAlpha()
         {
             if (fadeDuration <= 0) return alpha;
-            float t = Mathf.Clamp01((Time.realtimeSinceStartup - fadeStart) / fadeDuration);
-            return Mathf.Lerp(fadeFrom, fadeTo, t);
+            return Mathf.Lerp(fadeFrom, fadeTo, (Now - fadeStart) / fadeDuration);
         }
         public void SetAlpha(float a) { alpha = a; fadeDuration = 0; }
         internal void Fade(float to, float duration, bool ignoreTimeScale)
         {
             fadeFrom = GetAlpha(); fadeTo = to; alpha = to;
-            fadeStart = Time.realtimeSinceStartup; fadeDuration = duration;
+            realTime = ignoreTimeScale;
+            fadeStart = Now; fadeDuration = duration;
         }
     }
 
