@@ -139,8 +139,7 @@ public class GUIComponent
     }
 
     /// <summary>
-    /// Places tex2 to the right of tex1. The second loop starts at row tex1.height, so only the
-    /// rows of tex2 above tex1's height are copied.
+    /// Places tex2 to the right of tex1, both from the bottom row.
     /// </summary>
     public static Texture2D Combine(Texture2D tex1, Texture2D tex2) {
         int textLargue = tex1.width + tex2.width;
@@ -156,7 +155,7 @@ public class GUIComponent
         }
         for (int i = tex1.width; i < textLargue; i++)
         {
-            for (int j = tex1.height; j < textHeight; j++)
+            for (int j = 0; j < tex2.height; j++)
             {
                 combinedTex.SetPixel(i, j, tex2.GetPixel(i - tex1.width, j));
             }

@@ -24,6 +24,7 @@ public class ListView : GUIComponent{
                 maskWindow.SetPixel(i, j, new Color(1f, 1f, 1f, 1f));
             }
         }
+        GetElementsRects();
     }
     private Rect[] GetElementsRects() {
         elementsRects = new Rect[elementsCountVisible];
@@ -45,9 +46,6 @@ public class ListView : GUIComponent{
         return elementsRects;
     }
 
-	/// <summary>
-	/// Roll requires GetElementsRects to have run first, or elementsRects is null.
-	/// </summary>
 	public void Roll(int displacement){
 		for(int i = 0; i < elementsRects.Length; i ++){
 			elementsRects[i].y += displacement;
