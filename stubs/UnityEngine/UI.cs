@@ -161,10 +161,14 @@ namespace UnityEngine.UI
             set
             {
                 if (on == value) return;
-                if (value && grp != null)
-                    foreach (Toggle other in grp.toggles.ToArray()) if (other != this) other.isOn = false;
                 on = value;
-                onValueChanged.Invoke(value);
+                if (grp != null && isActiveAndEnabled && (on || !grp.allowSwitchOff && !grp.AnyTogglesOn()))
+                {
+                    on = true;
+                    foreach (Toggle other in grp.toggles.ToArray()) if (other != this && other.isActiveAndEnabled) other.isOn = false;
+                }
+                graphic?.canvasRenderer.SetAlpha(on ? 1f : 0f);
+                onValueChanged.Invoke(on);
             }
         }
     }
@@ -173,7 +177,7 @@ namespace UnityEngine.UI
     {
         internal readonly List<Toggle> toggles = new List<Toggle>();
         public bool allowSwitchOff;
-        public bool AnyTogglesOn() => toggles.Any(t => t.isOn);
+        public bool AnyTogglesOn() => toggles.Any(t => t.isOn && t.isActiveAndEnabled);
     }
 
     public class Slider : Selectable
