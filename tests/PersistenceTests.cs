@@ -8,6 +8,7 @@ public class PersistenceTests : EngineTest
     public void SavedSettingsAndProgressSurviveARestart()
     {
         AppHolderData.CreateNew();
+        Restart();
         AppHolderData first = AppHolderData.TryGet();
         Assert.Equal(9, first.levelContent.Count);
         Assert.Equal(new[] { false, true, true, true, true, true, true, true, true }, first.levelContent.Select(l => l.locked));
