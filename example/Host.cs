@@ -61,8 +61,8 @@ public class Host
             {
                 case "quit": return false;
                 case "wait": Wait(float.Parse(rest, CultureInfo.InvariantCulture)); break;
-                case "click": Click(rest); break;
-                case "set": Set(rest); break;
+                case "click": Click(rest); Wait(1 / 60f); break;
+                case "set": Set(rest); Wait(1 / 60f); break;
                 case "down": Input.SetKey(Enum.Parse<KeyCode>(rest), true); break;
                 case "up": Input.SetKey(Enum.Parse<KeyCode>(rest), false); break;
                 case "type":
@@ -70,7 +70,7 @@ public class Host
                     GUI.Type(int.Parse(t[0]), t.Length > 1 ? t[1] : "");
                     break;
                 case "press": GUI.Press(rest); break;
-                case "send": Send(rest); break;
+                case "send": Send(rest); Wait(1 / 60f); break;
                 case "show": Console.Write(Show()); break;
                 default: Console.WriteLine("unknown command: " + cmd); break;
             }
