@@ -97,6 +97,22 @@ public class ToolTests : EngineTest
         Assert.Equal(4, texture.height);
     }
 
+    /// <summary>Background, title and train icon, the icon right of where its mask starts it.</summary>
+    static void AssertLoadingOverlay()
+    {
+        Assert.Equal(new[] { "MB_General_BG", "TTL_loading", "icon_load" }, GUI.Drawn.Select(d => d.texture.name));
+        Assert.True(GUI.Drawn[2].rect.x > new GUIComponent("Images/icon_load", "Images/Menus/rect_TrainIcon").rect.x);
+    }
+
+    [Fact]
+    public void LoadingOverlayShowsWhileAStageLoads()
+    {
+        Host.Start("Settings");
+        Host.Execute("click btn_stages");
+        Host.Execute("click btn_stage1");
+        AssertLoadingOverlay();
+    }
+
     [Fact]
     public void CombinePutsTheSecondTextureRightOfTheFirst()
     {
@@ -136,8 +152,9 @@ public class ToolTests : EngineTest
     [Fact]
     public void GetRectScalesTheMaskInkToTheScreen() => WithMask(() =>
     {
-        // 1280 x 720 over 8 x 4 is 160 x 180 a pixel: x from the first inked column, the width
-        // between the first and last inked columns, y and height from rows counted from the top.
+        // A mask pixel is 1280 / 8 x 720 / 4 on screen. The rect runs from the first inked column
+        // to the last (3 pixels) and from the lowest inked row to the top one (1), at 2 rows from
+        // the top.
         Assert.Equal(new Rect(320f, 360f, 480f, 180f), new GUIComponent("mask", "mask").rect);
     });
 }
