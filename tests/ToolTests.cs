@@ -52,9 +52,9 @@ public class ToolTests : EngineTest
         Host.Execute("down Return");
         Run(0.1f);
         Assert.Equal("GamePlay", SceneManager.GetActiveScene().name);
-        AppHolderData data = AppHolderData.TryGet();
-        Assert.Equal("Stage_Ice_2", data.SelectedLevelMap);
-        Assert.Equal("ice", data.SelectedMapSkin);
+        Assert.NotNull(GameObject.Find("BRIDGE_A"));
+        Assert.Contains("rails_ice_t1", GameObject.Find("TILE_Straight_A").GetComponentsInChildren<Renderer>()
+            .SelectMany(r => r.sharedMaterials).Select(m => m.mainTexture?.name));
     }
 
     [Fact]
@@ -105,12 +105,20 @@ public class ToolTests : EngineTest
     }
 
     [Fact]
-    public void LoadingOverlayShowsWhileAStageLoads()
+    public void LoadingOverlayShowsFromTheMenuToAStageAndOnRestartOrMenu()
     {
         Host.Start("Settings");
         Host.Execute("click btn_stages");
         Host.Execute("click btn_stage1");
         AssertLoadingOverlay();
+        Run(1f);
+        foreach (string button in new[] { "GameInfo/restart", "GameInfo/menu" })
+        {
+            Host.Execute("click " + button);
+            AssertLoadingOverlay();
+            Run(1f);
+        }
+        Assert.Equal("Settings", SceneManager.GetActiveScene().name);
     }
 
     [Fact]
