@@ -111,13 +111,14 @@ public class ToolTests : EngineTest
         Host.Execute("click btn_stages");
         Host.Execute("click btn_stage1");
         AssertLoadingOverlay();
-        Run(1f);
         foreach (string button in new[] { "GameInfo/restart", "GameInfo/menu" })
         {
+            Run(1f);
+            Assert.Equal("GamePlay", SceneManager.GetActiveScene().name);
             Host.Execute("click " + button);
             AssertLoadingOverlay();
-            Run(1f);
         }
+        Run(1f);
         Assert.Equal("Settings", SceneManager.GetActiveScene().name);
     }
 
