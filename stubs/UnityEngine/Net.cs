@@ -7,35 +7,38 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
 {
+    /// <summary>Each request gets its own HttpClient, so it goes through HttpClient.DefaultProxy as it is
+    /// at that moment (read from http_proxy unless the host or a test set another).</summary>
     public class WWW : IDisposable
     {
-        static readonly HttpClient client = new HttpClient();
+        readonly CancellationTokenSource cancel = new CancellationTokenSource();
         readonly Task<(byte[] data, string error)> task;
+        bool disposed;
         Texture2D tex;
         AssetBundle bundle;
-        public string url { get; }
 
         public WWW(string url)
         {
-            this.url = url;
             task = Task.Run(async () =>
             {
                 try
                 {
-                    using HttpResponseMessage r = await client.GetAsync(url);
-                    byte[] body = await r.Content.ReadAsByteArrayAsync();
+                    using var client = new HttpClient();
+                    using HttpResponseMessage r = await client.GetAsync(url, cancel.Token);
+                    byte[] body = await r.Content.ReadAsByteArrayAsync(cancel.Token);
                     return r.IsSuccessStatusCode ? (body, (string)null) : (body, (int)r.StatusCode + " " + r.ReasonPhrase);
                 }
                 catch (Exception e) { return (new byte[0], e.Message); }
             });
         }
 
-        public bool isDone => task.IsCompleted;
-        (byte[] data, string error) Result => task.IsCompleted ? task.Result : (null, null);
+        public bool isDone => disposed || task.IsCompleted;
+        (byte[] data, string error) Result => disposed ? (null, "disposed") : task.IsCompleted ? task.Result : (null, null);
         public string error => Result.error;
         public byte[] bytes => Result.data ?? new byte[0];
         public int bytesDownloaded => bytes.Length;
@@ -53,7 +56,12 @@ namespace UnityEngine
             }
         }
         public AssetBundle assetBundle => bundle ??= AssetBundle.LoadFromMemory(bytes);
-        public void Dispose() { }
+        /// <summary>Aborts the download; afterwards the request holds no data.</summary>
+        public void Dispose()
+        {
+            disposed = true;
+            cancel.Cancel();
+        }
     }
 
     /// <summary>A zip of asset files, read like Resources.</summary>
@@ -62,7 +70,7 @@ namespace UnityEngine
         readonly List<Object> assets = new List<Object>();
 
         public static AssetBundle LoadFromFile(string path) => File.Exists(path) ? LoadFromMemory(File.ReadAllBytes(path)) : null;
-        public static AssetBundle LoadFromMemory(byte[] data)
+        internal static AssetBundle LoadFromMemory(byte[] data)
         {
             try
             {
@@ -80,8 +88,6 @@ namespace UnityEngine
             catch (InvalidDataException) { return null; }
         }
         public Object[] LoadAllAssets() => assets.ToArray();
-        public T[] LoadAllAssets<T>() where T : Object => assets.OfType<T>().ToArray();
-        public Object LoadAsset(string name) => assets.FirstOrDefault(a => string.Equals(a.name, name, StringComparison.OrdinalIgnoreCase));
         public void Unload(bool unloadAllLoadedObjects) => destroyed = true;
     }
 }
