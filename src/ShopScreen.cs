@@ -746,8 +746,12 @@ public class ShopScreen : OptionsAbstract
 			}
 
 			//Salvar PlayerPrefs
-			PlayerPrefsManager pp = new PlayerPrefsManager();
-			pp.AddLevel(levels);
+			if(bundle != null && errorMessage == string.Empty)
+			{
+				PlayerPrefsManager pp = new PlayerPrefsManager();
+				pp.AddLevel(levels);
+				appholderdata.levelContent.AddRange(levels);
+			}
 		}
 		CancelBuy();
 	}
