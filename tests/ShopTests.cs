@@ -31,7 +31,7 @@ public class ShopTests : EngineTest, IDisposable
         base.Dispose();
     }
 
-    void OpenShop(string language = null)
+    void OpenShop(string language = null, bool served = true)
     {
         Host.Start("Settings");
         if (language != null)
@@ -43,7 +43,16 @@ public class ShopTests : EngineTest, IDisposable
             Run(0.05f);
         }
         Host.Click("btn_shop");
-        Run(0.5f);
+        if (served) RunUntil(ThumbShown);
+        else Run(0.1f);
+    }
+
+    static bool ThumbShown() => GameObject.Find("img_shop_thumb").GetComponent<RawImage>().texture != null;
+
+    /// <summary>Paced frames until the condition holds (downloads must finish within the game's time-outs).</summary>
+    void RunUntil(Func<bool> done)
+    {
+        for (int i = 0; i < 100 && !done(); i++) Run(0.05f);
     }
 
     void ShowsItem(string name, string description, string price, int thumbWidth)
@@ -59,11 +68,11 @@ public class ShopTests : EngineTest, IDisposable
     static string ConfirmText => GameObject.Find("window_confirm/txtConfirm").GetComponent<Text>().text;
     static string SavedBundle(string word) => Path.Combine(Application.persistentDataPath, "skin", word);
 
-    void BuyShownItem()
+    void BuyShownStage()
     {
         Host.Click("btn_buy");
         Host.Click("window_confirm/prf_button_yes");
-        Run(0.5f);
+        RunUntil(() => GameObject.Find("window_confirm") == null);
     }
 
     [Fact]
@@ -74,7 +83,7 @@ public class ShopTests : EngineTest, IDisposable
         Assert.Contains("text=\"CONNECTING TO SERVER\"", Host.Show());
         Assert.Contains("text=\"PLEASE WAIT\"", Host.Show());
 
-        Run(0.5f);
+        RunUntil(ThumbShown);
         ShowsItem("Ghost Rain", "Three stages in the rain.\\nMind the ghosts!", "0.99", 2);
         Assert.True(Hidden("btn_shop_previous"));
         Assert.False(Hidden("btn_shop_next"));
@@ -100,7 +109,7 @@ public class ShopTests : EngineTest, IDisposable
     public void WithoutTheServerTheShopSaysItCannotConnect()
     {
         server.Stop();
-        OpenShop("portuguese");
+        OpenShop("portuguese", false);
         string screen = Host.Show();
         Assert.Contains("text=\"IMPOSSÍVEL CONECTAR\"", screen);
         Assert.Contains("text=\"VERIFIQUE SUA CONEXÃO\\nE TENTE NOVAMENTE\"", screen);
@@ -121,7 +130,8 @@ public class ShopTests : EngineTest, IDisposable
         Assert.Equal("", PlayerPrefs.GetString("infinitecoal"));
 
         UnityPurchasing.MarkPaidForTest("infinitecoal");
-        BuyShownItem();
+        Host.Click("btn_buy");
+        Host.Click("window_confirm/prf_button_yes");
         Assert.Equal("PURCHASE SUCCEEDED", ConfirmText);
         Assert.Equal("true", PlayerPrefs.GetString("infinitecoal"));
     }
@@ -132,7 +142,7 @@ public class ShopTests : EngineTest, IDisposable
         UnityPurchasing.MarkPaidForTest("ghostrain");
         OpenShop();
         string before = PlayerPrefs.GetString("levelContent");
-        BuyShownItem();
+        BuyShownStage();
         Assert.Null(GameObject.Find("window_confirm"));
         Assert.Equal(File.ReadAllBytes(Path.Combine(ShopServer.Root, "madbaron/shop/bundles/ghostrain")), File.ReadAllBytes(SavedBundle("ghostrain")));
         Assert.Equal(before + "|RAIN ON THE RAILS;ghostrain;Stage_GhostRain_1;False;thumb_GhostRain_1;False;False;False"
@@ -164,7 +174,7 @@ public class ShopTests : EngineTest, IDisposable
         Host.Click("btn_back");
         Run(0.05f);
         Host.Click("btn_shop");
-        Run(0.5f);
+        RunUntil(ThumbShown);
         Host.Click("btn_shop_items");
         ShowsItem("Infinite Coal", "O carvão nunca acaba.", "1.99", 5);
         Host.Click("btn_buy");
@@ -208,7 +218,7 @@ public class ShopTests : EngineTest, IDisposable
         string before = PlayerPrefs.GetString("levelContent");
         server.Stop();
         Host.Click("btn_shop_next");
-        BuyShownItem();
+        BuyShownStage();
         Assert.Null(GameObject.Find("window_confirm"));
         Assert.False(File.Exists(SavedBundle("sandstorm")));
         Assert.Equal(before, PlayerPrefs.GetString("levelContent"));
