@@ -36,16 +36,17 @@ public class ShopTests : EngineTest, IDisposable
         Host.Start("Settings");
         if (language != null)
         {
-            Host.Click("btn_settings");
-            Run(0.05f);
-            Host.Click("tgl_" + language);
-            Host.Click("btn_back");
-            Run(0.05f);
+            Click("btn_settings");
+            Click("tgl_" + language);
+            Click("btn_back");
         }
-        Host.Click("btn_shop");
+        Click("btn_shop");
         if (served) RunUntil(ThumbShown);
         else Run(0.1f);
     }
+
+    /// <summary>The host's click command: the press, then one frame.</summary>
+    void Click(string path) => Host.Execute("click " + path);
 
     static bool ThumbShown() => GameObject.Find("img_shop_thumb").GetComponent<RawImage>().texture != null;
 
@@ -70,8 +71,8 @@ public class ShopTests : EngineTest, IDisposable
 
     void BuyShownStage()
     {
-        Host.Click("btn_buy");
-        Host.Click("window_confirm/prf_button_yes");
+        Click("btn_buy");
+        Click("window_confirm/prf_button_yes");
         RunUntil(() => GameObject.Find("window_confirm") == null);
     }
 
@@ -79,7 +80,7 @@ public class ShopTests : EngineTest, IDisposable
     public void BrowsingShowsEachCategoryPageByPage()
     {
         Host.Start("Settings");
-        Host.Click("btn_shop");
+        Click("btn_shop");
         Assert.Contains("text=\"CONNECTING TO SERVER\"", Host.Show());
         Assert.Contains("text=\"PLEASE WAIT\"", Host.Show());
 
@@ -88,20 +89,20 @@ public class ShopTests : EngineTest, IDisposable
         Assert.True(Hidden("btn_shop_previous"));
         Assert.False(Hidden("btn_shop_next"));
 
-        Host.Click("btn_shop_next");
+        Click("btn_shop_next");
         ShowsItem("Sand Storm", "Three stages over the dunes.", "1.49", 3);
         Assert.False(Hidden("btn_shop_previous"));
         Assert.True(Hidden("btn_shop_next"));
-        Host.Click("btn_shop_previous");
+        Click("btn_shop_previous");
         ShowsItem("Ghost Rain", "Three stages in the rain.\\nMind the ghosts!", "0.99", 2);
 
-        Host.Click("btn_shop_trains");
+        Click("btn_shop_trains");
         ShowsItem("Ghost Train", "A train from the other side.", "0.99", 4);
         Assert.True(Hidden("btn_shop_previous") && Hidden("btn_shop_next"));
-        Host.Click("btn_shop_items");
+        Click("btn_shop_items");
         ShowsItem("Infinite Coal", "The coal never runs out.", "1.99", 5);
         Assert.True(Hidden("btn_shop_previous") && Hidden("btn_shop_next"));
-        Host.Click("btn_shop_stages");
+        Click("btn_shop_stages");
         ShowsItem("Ghost Rain", "Three stages in the rain.\\nMind the ghosts!", "0.99", 2);
     }
 
@@ -113,7 +114,7 @@ public class ShopTests : EngineTest, IDisposable
         string screen = Host.Show();
         Assert.Contains("text=\"IMPOSSÍVEL CONECTAR\"", screen);
         Assert.Contains("text=\"VERIFIQUE SUA CONEXÃO\\nE TENTE NOVAMENTE\"", screen);
-        Host.Click("btn_buy");
+        Click("btn_buy");
         Assert.Null(GameObject.Find("window_confirm"));
     }
 
@@ -121,17 +122,17 @@ public class ShopTests : EngineTest, IDisposable
     public void InfiniteCoalIsSavedOnlyOncePaid()
     {
         OpenShop();
-        Host.Click("btn_shop_items");
-        Host.Click("btn_buy");
+        Click("btn_shop_items");
+        string unpaid = PlayerPrefs.GetString("infinitecoal");
+        Click("btn_buy");
         Assert.Equal("CONFIRM\n \"Infinite Coal\" \nPURCHASE FOR 1.99?", ConfirmText);
-        Host.Click("window_confirm/prf_button_yes");
-        Run(0.05f);
+        Click("window_confirm/prf_button_yes");
         Assert.Null(GameObject.Find("window_confirm"));
-        Assert.Equal("", PlayerPrefs.GetString("infinitecoal"));
+        Assert.Equal(unpaid, PlayerPrefs.GetString("infinitecoal"));
 
         UnityPurchasing.MarkPaidForTest("infinitecoal");
-        Host.Click("btn_buy");
-        Host.Click("window_confirm/prf_button_yes");
+        Click("btn_buy");
+        Click("window_confirm/prf_button_yes");
         Assert.Equal("PURCHASE SUCCEEDED", ConfirmText);
         Assert.Equal("true", PlayerPrefs.GetString("infinitecoal"));
     }
@@ -149,15 +150,20 @@ public class ShopTests : EngineTest, IDisposable
             + "|MISTY BRIDGE;ghostrain;Stage_GhostRain_2;False;thumb_GhostRain_2;False;False;False"
             + "|PHANTOM STATION;ghostrain;Stage_GhostRain_3;False;thumb_GhostRain_3;False;False;False", PlayerPrefs.GetString("levelContent"));
 
-        Host.Click("btn_back");
-        Run(0.05f);
-        Host.Click("btn_stages");
-        Run(0.05f);
-        for (int i = 0; i < 3; i++) Host.Click("btn_next");
+        Click("btn_back");
+        Click("btn_stages");
+        for (int i = 0; i < 3; i++) Click("btn_next");
         string screen = Host.Show();
         foreach (string level in new[] { "RAIN ON THE RAILS", "MISTY BRIDGE", "PHANTOM STATION" })
             Assert.Contains("text=\"" + level + "\"", screen);
         Assert.Equal(0f, GameObject.Find("btn_stage1/icoLock").GetComponent<RawImage>().color.a);
+
+        Restart("Settings");
+        Click("btn_stages");
+        for (int i = 0; i < 3; i++) Click("btn_next");
+        Assert.Contains("text=\"PHANTOM STATION\"", Host.Show());
+        for (int i = 1; i <= 3; i++)
+            Assert.Equal("thumb_GhostRain_" + i, GameObject.Find("btn_stage" + i + "/Thumbnail").GetComponent<RawImage>().texture.name);
     }
 
     /// <summary>The list is read once a run; each description is shown in the language chosen since.</summary>
@@ -166,18 +172,15 @@ public class ShopTests : EngineTest, IDisposable
     {
         OpenShop("spanish");
         ShowsItem("Ghost Rain", "Tres fases bajo la lluvia.\\n¡Cuidado con los fantasmas!", "0.99", 2);
-        Host.Click("btn_back");
-        Run(0.05f);
-        Host.Click("btn_settings");
-        Run(0.05f);
-        Host.Click("tgl_portuguese");
-        Host.Click("btn_back");
-        Run(0.05f);
-        Host.Click("btn_shop");
+        Click("btn_back");
+        Click("btn_settings");
+        Click("tgl_portuguese");
+        Click("btn_back");
+        Click("btn_shop");
         RunUntil(ThumbShown);
-        Host.Click("btn_shop_items");
+        Click("btn_shop_items");
         ShowsItem("Infinite Coal", "O carvão nunca acaba.", "1.99", 5);
-        Host.Click("btn_buy");
+        Click("btn_buy");
         Assert.Equal("CONFIRMA COMPRA DE\n \"Infinite Coal\" \nPOR 1.99?", ConfirmText);
     }
 
@@ -186,27 +189,27 @@ public class ShopTests : EngineTest, IDisposable
     {
         UnityPurchasing.MarkPaidForTest("infinitecoal");
         OpenShop();
-        Host.Click("btn_buy");
+        string unbought = PlayerPrefs.GetString("infinitecoal");
+        Click("btn_shop_items");
+        Click("btn_buy");
         Assert.True(Hidden("window_confirm/prf_button_ok"));
-        Host.Click("btn_shop_next");
-        Host.Click("btn_shop_items");
-        Host.Click("btn_buy");
-        Assert.Contains("text=\"Ghost Rain\"", Host.Show());
+        Click("btn_shop_stages");
+        Click("btn_buy");
+        Assert.Contains("text=\"Infinite Coal\"", Host.Show());
         Assert.Single(UnityEngine.Object.FindObjectsOfType<Text>(), t => t.name == "txtConfirm");
 
-        Host.Click("window_confirm/prf_button_no");
-        Run(0.05f);
+        Click("window_confirm/prf_button_no");
         Assert.Null(GameObject.Find("window_confirm"));
-        Assert.False(File.Exists(SavedBundle("ghostrain")));
-        Host.Click("btn_shop_items");
-        ShowsItem("Infinite Coal", "The coal never runs out.", "1.99", 5);
+        Assert.Equal(unbought, PlayerPrefs.GetString("infinitecoal"));
+        Click("btn_shop_stages");
+        Assert.Contains("text=\"Ghost Rain\"", Host.Show());
 
-        Host.Click("btn_buy");
-        Host.Click("window_confirm/prf_button_yes");
+        Click("btn_shop_items");
+        Click("btn_buy");
+        Click("window_confirm/prf_button_yes");
         Assert.True(Hidden("window_confirm/prf_button_yes") && Hidden("window_confirm/prf_button_no"));
         Assert.False(Hidden("window_confirm/prf_button_ok"));
-        Host.Click("window_confirm/prf_button_ok");
-        Run(0.05f);
+        Click("window_confirm/prf_button_ok");
         Assert.Null(GameObject.Find("window_confirm"));
     }
 
@@ -217,7 +220,7 @@ public class ShopTests : EngineTest, IDisposable
         OpenShop();
         string before = PlayerPrefs.GetString("levelContent");
         server.Stop();
-        Host.Click("btn_shop_next");
+        Click("btn_shop_next");
         BuyShownStage();
         Assert.Null(GameObject.Find("window_confirm"));
         Assert.False(File.Exists(SavedBundle("sandstorm")));

@@ -78,7 +78,6 @@ namespace UnityEngine.Purchasing
         readonly Func<IEnumerable<Product>> source;
         internal ProductCollection(Func<IEnumerable<Product>> source) { this.source = source; }
         public Product WithID(string id) => source().FirstOrDefault(p => p.definition.id == id);
-        public Product[] all => source().ToArray();
     }
 
     public class PurchaseEventArgs
