@@ -108,7 +108,7 @@ public class TrainEvents : MonoBehaviour
 			break;
 		case "Cow":
 			badscore = 100;
-			CowBehaviour cowBehav = collider.GetComponent<CowBehaviour> ();
+			CowBehaviour cowBehav = collider.GetComponentInParent<CowBehaviour> ();
 			// The cow's collider is switched off so it costs 100 only once.
 			cowBehav.Action = 5;
 			cowBehav.ColliderOn = false;

@@ -54,6 +54,7 @@ namespace UnityEngine
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
         internal virtual bool Raycast(Ray ray, float max, out float distance) { distance = 0; return false; }
         internal virtual bool Contains(Vector3 p) => false;
+        internal virtual Vector3 ExitOf(Vector3 p) => Vector3.zero;
     }
 
     public class BoxCollider : Collider
@@ -78,6 +79,15 @@ namespace UnityEngine
         {
             Vector3 l = ToLocal(p), h = Half;
             return Math.Abs(l.x) <= h.x && Math.Abs(l.y) <= h.y && Math.Abs(l.z) <= h.z;
+        }
+        /// <summary>The shortest move that takes p out of the box through its nearest face.</summary>
+        internal override Vector3 ExitOf(Vector3 p)
+        {
+            Vector3 l = ToLocal(p), h = Half, exit = Vector3.zero;
+            int near = 0;
+            for (int i = 1; i < 3; i++) if (h[i] - Math.Abs(l[i]) < h[near] - Math.Abs(l[near])) near = i;
+            exit[near] = (l[near] < 0 ? -1 : 1) * (h[near] - Math.Abs(l[near]));
+            return transform.rotation * exit;
         }
         /// <summary>Slab test in the box's own frame.</summary>
         internal override bool Raycast(Ray ray, float max, out float distance)
@@ -142,7 +152,8 @@ namespace UnityEngine
             Math.Abs(a.center.y - b.center.y) * 2 <= a.size.y + b.size.y &&
             Math.Abs(a.center.z - b.center.z) * 2 <= a.size.z + b.size.z;
 
-        /// <summary>One fixed step: forces and gravity, moves, pushes bodies up out of solid boxes, trigger messages.</summary>
+        /// <summary>One fixed step: forces and gravity, moves (in steps of at most a quarter unit, so a
+        /// falling body cannot pass through a thin box), pushes bodies out of solid boxes, trigger messages.</summary>
         internal static void Simulate(float dt)
         {
             var bodies = Engine.SceneObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Rigidbody>()).Where(b => b != null).ToList();
@@ -151,6 +162,8 @@ namespace UnityEngine
             var now = new HashSet<(Collider, Collider)>();
             foreach (Rigidbody rb in bodies)
             {
+                Collider own = rb.GetComponent<Collider>();
+                bool solid = own != null && own.enabled;
                 if (!rb.isKinematic)
                 {
                     Vector3 a = rb.force / rb.mass + (rb.useGravity ? gravity : Vector3.zero);
@@ -158,12 +171,15 @@ namespace UnityEngine
                     if ((rb.constraints & RigidbodyConstraints.FreezePositionX) != 0) rb.velocity.x = 0;
                     if ((rb.constraints & RigidbodyConstraints.FreezePositionY) != 0) rb.velocity.y = 0;
                     if ((rb.constraints & RigidbodyConstraints.FreezePositionZ) != 0) rb.velocity.z = 0;
-                    rb.transform.position += rb.velocity * dt;
+                    int steps = Math.Max(1, (int)Math.Ceiling((rb.velocity * dt).magnitude / 0.25f));
+                    for (int i = 0; i < steps; i++)
+                    {
+                        rb.transform.position += rb.velocity * (dt / steps);
+                        if (solid) PushOut(rb, own, all);
+                    }
                 }
                 rb.force = Vector3.zero;
-                Collider own = rb.GetComponent<Collider>();
-                if (own == null || !own.enabled) continue;
-                if (!rb.isKinematic) PushOut(rb, own, all);
+                if (!solid) continue;
                 Bounds ob = own.bounds;
                 foreach (Collider c in all)
                 {
@@ -179,7 +195,8 @@ namespace UnityEngine
             touching.UnionWith(now);
         }
 
-        /// <summary>A body whose bottom sank into a solid box is lifted onto its top, and stops falling.</summary>
+        /// <summary>A body whose bottom sank into a solid box is lifted onto its top, and stops falling; a box
+        /// standing steeper than 60 degrees (a wall) pushes it out through its nearest face and stops it there.</summary>
         static void PushOut(Rigidbody rb, Collider own, List<Collider> all)
         {
             Bounds ob = own.bounds;
@@ -187,6 +204,15 @@ namespace UnityEngine
             foreach (Collider c in all)
             {
                 if (c.isTrigger || c == own || c.attachedRigidbody == rb || !c.Contains(bottom)) continue;
+                if (Math.Abs(c.transform.up.y) < 0.5f)
+                {
+                    Vector3 exit = c.ExitOf(bottom), normal = exit.normalized;
+                    rb.transform.position += exit;
+                    bottom += exit;
+                    float into = Vector3.Dot(rb.velocity, normal);
+                    if (into < 0) rb.velocity -= normal * into;
+                    continue;
+                }
                 var down = new Ray(new Vector3(bottom.x, c.bounds.max.y + 1f, bottom.z), Vector3.down);
                 if (!c.Raycast(down, float.PositiveInfinity, out float d)) continue;
                 float lift = down.GetPoint(d).y - bottom.y;

@@ -102,7 +102,7 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         public List<AnimationClip> clips = new List<AnimationClip>();
-        readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+        Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
         public AnimationClip clip;
         public bool playAutomatically = true;
         public AnimationState this[string name]
@@ -121,18 +121,21 @@ namespace UnityEngine
         public bool isPlaying => states.Values.Any(s => s.playing && (s.time < s.length || s.wrapMode == WrapMode.Loop));
         public bool IsPlaying(string name) => this[name] is AnimationState s && s.playing && (s.time < s.length || s.wrapMode == WrapMode.Loop);
         public bool Play() => clip != null && Play(clip.name);
+        /// <summary>Stops the others; a clip still playing goes on without rewinding.</summary>
         public bool Play(string name)
         {
             AnimationState s = this[name];
             if (s == null) return false;
+            bool running = IsPlaying(name);
             foreach (AnimationState o in states.Values) o.playing = false;
             s.playing = true;
-            s.startedAt = Time.time;
+            if (!running) s.startedAt = Time.time;
             return true;
         }
         public void CrossFade(string name) => Play(name);
         public void Stop() { foreach (AnimationState o in states.Values) o.playing = false; }
         public void AddClip(AnimationClip c, string name) { c.name = name; clips.Add(c); }
+        internal override void OnAdded() { states = new Dictionary<string, AnimationState>(); }
     }
 
     public class ParticleSystem : Component

@@ -1,4 +1,5 @@
 // Stand-in for Unity's engine (UnityEngine): Transform and RectTransform.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -44,10 +45,16 @@ namespace UnityEngine
             get { return parent_ == null ? localPosition : parent_.TransformPoint(localPosition); }
             set { localPosition = parent_ == null ? value : parent_.InverseTransformPoint(value); }
         }
+        /// <summary>Set normalized, as Unity does, so a zero quaternion becomes identity.</summary>
         public Quaternion rotation
         {
             get { return parent_ == null ? localRotation : parent_.rotation * localRotation; }
-            set { localRotation = parent_ == null ? value : Quaternion.Inverse(parent_.rotation) * value; }
+            set
+            {
+                float m = MathF.Sqrt(value.x * value.x + value.y * value.y + value.z * value.z + value.w * value.w);
+                value = m < 1e-6f ? Quaternion.identity : new Quaternion(value.x / m, value.y / m, value.z / m, value.w / m);
+                localRotation = parent_ == null ? value : Quaternion.Inverse(parent_.rotation) * value;
+            }
         }
         public Vector3 lossyScale => parent_ == null ? localScale : Vector3.Scale(parent_.lossyScale, localScale);
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
