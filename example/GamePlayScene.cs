@@ -1,5 +1,6 @@
 // The host's "GamePlay" scene and the gameplay prefabs: track tiles, ornaments, items, the cow, the
 // rolling stone and the floating points.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityStandardAssets.Vehicles.Car;
@@ -8,6 +9,7 @@ public static class GamePlayScene
 {
     const string Gui = "Images/GamePlayGui/";
 
+    /// <summary>Scripts go on a prefab after it is registered, so they wake only in its copies.</summary>
     public static void Register()
     {
         Engine.RegisterScene("GamePlay", Build);
@@ -17,8 +19,8 @@ public static class GamePlayScene
         Engine.RegisterPrefab(tiles + "STATION_FINISH", Tile(new[] { "rails_t1", "station_roof" }, -5, 0, 5, 0));
         Engine.RegisterPrefab(tiles + "BRIDGE_A", Tile(new[] { "rails_t1", "bridge" }, -5, 0, 5, 0));
         Engine.RegisterPrefab(tiles + "FILLER", Tile(new[] { "general_bg" }));
-        Engine.RegisterPrefab("3DModels/SharedOrnaments/ORN_Cloud_A", Mesh("ORN_Cloud_A", null));
-        Engine.RegisterPrefab("3DModels/SharedOrnaments/ORN_Tree_A", Mesh("ORN_Tree_A", null));
+        foreach (string ornament in new[] { "ORN_Cloud_A", "ORN_Tree_A" })
+            Engine.RegisterPrefab("3DModels/SharedOrnaments/" + ornament, Mesh(ornament, null));
 
         Item("items/coin_a/prf_Coin_A", "Coin").AddComponent<CoinScript>();
         Item("items/star_a/prf_Star", "Star");
@@ -38,15 +40,17 @@ public static class GamePlayScene
         // The cow lies asleep; the horn makes it look, take fright and walk off. Hit, it rises as
         // an angel: the wings and halo show.
         var cow = new GameObject("prf_Cow") { tag = "Cow" };
-        Mesh("CowMesh", cow.transform).AddComponent<SkinnedMeshRenderer>().sharedMaterial = Material("cow");
+        var skin = new GameObject("CowMesh");
+        skin.transform.SetParent(cow.transform, false);
+        skin.AddComponent<SkinnedMeshRenderer>().sharedMaterial = Material("cow");
         var angel = new GameObject("CowAngel");
         angel.transform.SetParent(cow.transform, false);
-        foreach (string part in new[] { "CowWingR", "CowWingL", "CowHalo" })
-            Mesh(part, angel.transform).AddComponent<MeshRenderer>().sharedMaterial = Material("angel");
+        foreach (string part in new[] { "CowWingR", "CowWingL", "CowHalo" }) Mesh(part, angel.transform);
         var body = new GameObject("CowCollider") { tag = "Cow" };
         body.transform.SetParent(cow.transform, false);
-        body.AddComponent<BoxCollider>().isTrigger = true;
-        body.GetComponent<BoxCollider>().size = new Vector3(3, 3, 3);
+        BoxCollider box = body.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = new Vector3(3, 3, 3);
         Engine.RegisterPrefab("obstacles/prf_Cow", cow);
         Animation anim = cow.AddComponent<Animation>();
         foreach (string clip in new[] { "CowSleep", "CowLookSide", "CowFear", "CowAvoid", "CowAngel", "CowFinish" })
@@ -66,19 +70,18 @@ public static class GamePlayScene
             point.transform.SetParent(tile.transform, false);
             point.transform.localPosition = unturn * new Vector3(points[2 * i], points[2 * i + 1], 0);
         }
-        GameObject mesh = Mesh("MESH_" + materials[materials.Length - 1], tile.transform);
-        var renderer = mesh.AddComponent<MeshRenderer>();
-        renderer.sharedMaterials = System.Array.ConvertAll(materials, Material);
+        Mesh("MESH_" + materials[materials.Length - 1], tile.transform, materials);
         Mesh("BASE", tile.transform);
         return tile;
     }
 
-    static GameObject Mesh(string name, Transform parent)
+    /// <summary>An object with a mesh and a renderer whose materials have the given names (or its own).</summary>
+    static GameObject Mesh(string name, Transform parent, params string[] materials)
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent, false);
         go.AddComponent<MeshFilter>().mesh = new Mesh { name = name, bounds = new Bounds(Vector3.zero, new Vector3(10, 10, 1)) };
-        if (parent == null) go.AddComponent<MeshRenderer>().sharedMaterial = Material(name);
+        go.AddComponent<MeshRenderer>().sharedMaterials = (materials.Length > 0 ? materials : new[] { name }).Select(Material).ToArray();
         return go;
     }
 
@@ -114,7 +117,7 @@ public static class GamePlayScene
         var counter = new GameObject(name);
         counter.AddComponent<RectTransform>();
         counter.transform.SetParent(hud, false);
-        Ui<RawImage>(name + "_icon", counter.transform, 0, y, icon);
+        Ui<RawImage>(name + "_icon", counter.transform, xs.Min() - 40, y, icon);
         for (int i = 0; i < xs.Length; i++)
         {
             foreach (var mark in marks)
@@ -137,11 +140,7 @@ public static class GamePlayScene
         string[] names = { "Body", "Sparks1", "Sparks2", "Sparks3", "WheelMeshFR", "WheelMeshRR", "DriveWheel", "WheelFrontRight",
             "WheelRearRight", "Chimney", "Cabin", "WheelFL", "Coupler", "WheelFR", "WheelRL", "WheelRR" };
         var parts = new GameObject[names.Length];
-        for (int i = 0; i < names.Length; i++)
-        {
-            parts[i] = Mesh(names[i], car.transform);
-            parts[i].AddComponent<MeshRenderer>().sharedMaterial = Material(names[i]);
-        }
+        for (int i = 0; i < names.Length; i++) parts[i] = Mesh(names[i], car.transform);
         parts[4].transform.localPosition = new Vector3(0, -0.7f, 2);
         parts[5].transform.localPosition = new Vector3(0, -0.7f, -2);
         parts[9].transform.localPosition = new Vector3(0, 2, 2);
@@ -170,7 +169,6 @@ public static class GamePlayScene
         for (int i = 1; i <= 2; i++)
         {
             GameObject wagon = Mesh("Wagon" + i, train.transform);
-            wagon.AddComponent<MeshRenderer>().sharedMaterial = Material("wagon");
             wagon.transform.position = new Vector3(8 - 7 * i, 1.5f, 5);
             wagon.AddComponent<WagonController>().follow = car;
             if (i == 1) keeper.wagon1 = wagon; else keeper.wagon2 = wagon;
@@ -197,7 +195,6 @@ public static class GamePlayScene
             for (int i = 0; i < 5; i++)
             {
                 GameObject paper = Mesh(band + i, wall.transform);
-                paper.AddComponent<MeshRenderer>().sharedMaterial = Material("wallpaper");
                 paper.transform.position = new Vector3(100 * i, band == "RoomWallpaperTop" ? 60 : band == "RoomWallpaper" ? 30 : 0, 70);
             }
 

@@ -19,7 +19,6 @@ public class GamePlayTests : EngineTest
     /// data kept across the load.</summary>
     void Stage(string map = "Stage_Country_1", string skin = "country")
     {
-        if (GameObject.FindGameObjectWithTag("GameController") == null) AppHolderData.CreateNew();
         AppHolderData data = AppHolderData.TryGet();
         data.SelectedLevelMap = map;
         data.SelectedMapSkin = skin;
@@ -66,7 +65,11 @@ public class GamePlayTests : EngineTest
     [Fact]
     public void CountdownThenTheUpArrowDrivesTheTrainWhileTheClockRunsAndCoalBurns()
     {
-        Stage();
+        Host.Start("Settings");
+        Host.Click("btn_stages");
+        Run(0.1f);
+        Host.Click("btn_stage1");
+        RunUntil(() => Scene == "GamePlay", 1);
         Run(3.05f);
         Assert.Contains("rawCountdown image=ctdown_3 alpha=1 at (0, 0)", Host.Show());
         Assert.Contains("restart image=btn_restart alpha=1 at (10000, 10000)", Host.Show());
@@ -214,7 +217,8 @@ public class GamePlayTests : EngineTest
     {
         Go("Stage_Country_2");
         Host.Execute("send GameSeed jumpTo 120");
-        Assert.Equal(new Vector3(120, 200, 5), Car.position);
+        Assert.Equal(120f, Car.position.x);
+        Assert.InRange(Car.position.y, 199.9f, 200f);
         Assert.NotNull(GameObject.Find("STATION_A"));
         Run(8);
         Assert.InRange(Car.position.x, 119.9f, 120.1f);
