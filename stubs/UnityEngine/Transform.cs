@@ -1,5 +1,4 @@
 // Stand-in for Unity's engine (UnityEngine): Transform and RectTransform.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -51,7 +50,7 @@ namespace UnityEngine
             get { return parent_ == null ? localRotation : parent_.rotation * localRotation; }
             set
             {
-                float m = MathF.Sqrt(value.x * value.x + value.y * value.y + value.z * value.z + value.w * value.w);
+                float m = System.MathF.Sqrt(value.x * value.x + value.y * value.y + value.z * value.z + value.w * value.w);
                 value = m < 1e-6f ? Quaternion.identity : new Quaternion(value.x / m, value.y / m, value.z / m, value.w / m);
                 localRotation = parent_ == null ? value : Quaternion.Inverse(parent_.rotation) * value;
             }
