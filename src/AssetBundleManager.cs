@@ -78,7 +78,7 @@ public class AssetBundleManager {
 	
 	public List<T> LoadByType<T>(string familyPrefix = "") where T : UnityEngine.Object {
 		List<T> loadedTypedObjects = new List<T> ();
-		if (loadedBundle != null) {
+		if (!ReferenceEquals (loadedBundle, null)) {
 			foreach (UnityEngine.Object item in loadedObjects) {
 				if (item is T) {
 					if (familyPrefix.Length >=	item.name.Length) {

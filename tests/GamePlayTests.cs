@@ -1,9 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class GamePlayTests : EngineTest
@@ -239,6 +244,47 @@ public class GamePlayTests : EngineTest
         Run(1);
         Assert.Equal(99f, Seed.coal);
         Assert.Equal("099", Hud("coal_2", "coal_1", "coal_0"));
+    }
+
+    [Fact]
+    public void AStageBoughtInTheShopPlaysFromItsBundlesMap()
+    {
+        TcpListener server = ShopServer.Start(0);
+        IWebProxy proxy = HttpClient.DefaultProxy;
+        try
+        {
+            HttpClient.DefaultProxy = new WebProxy("http://" + server.LocalEndpoint);
+            foreach (string name in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+                typeof(Purchaser).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            UnityPurchasing.MarkPaidForTest("ghostrain");
+            Host.Paced = true;
+            Host.Start("Settings");
+            Host.Execute("click btn_shop");
+            RunUntil(() => GameObject.Find("img_shop_thumb").GetComponent<RawImage>().texture != null, 5);
+            Host.Execute("click btn_buy");
+            Host.Execute("click window_confirm/prf_button_yes");
+            RunUntil(() => GameObject.Find("window_confirm") == null, 5);
+        }
+        finally
+        {
+            Host.Paced = false;
+            server.Stop();
+            HttpClient.DefaultProxy = proxy;
+            UnityPurchasing.ClearPaidForTest();
+        }
+        Host.Execute("click btn_back");
+        Host.Execute("click btn_stages");
+        for (int i = 0; i < 3; i++) Host.Execute("click btn_next");
+        Host.Execute("click btn_stage1");
+        RunUntil(() => Scene == "GamePlay", 1);
+        Run(6.1f);
+        Assert.Equal("Stage_GhostRain_1", AppHolderData.TryGet().SelectedLevelMap);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "TILE_Straight_A" && t.position.x == 0);
+        Assert.NotNull(GameObject.Find("STATION_FINISH_A"));
+        Material rails = GameObject.Find("TILE_Straight_A/MESH_rails_t2").GetComponent<Renderer>().sharedMaterials[0];
+        Assert.Equal("rails_ghostrain_t1", rails.mainTexture.name);
+        Host.Execute("down UpArrow");
+        RunUntil(() => Seed.score == 1);
     }
 
     [Fact]
