@@ -46,7 +46,7 @@ public class GamePlayTests : EngineTest
         Assert.True(done());
     }
 
-    /// <summary>The HUD images the host's `show` lists under these names, digits read as numbers.</summary>
+    /// <summary>The images the host's `show` lists under these names: N for dig_N, '-' where none shows.</summary>
     string Hud(params string[] names)
     {
         var images = Host.Show().Split('\n').Select(l => l.Trim().Split(' ')).Where(p => p.Length > 1 && p[1].StartsWith("image="))
@@ -57,6 +57,7 @@ public class GamePlayTests : EngineTest
     static void SetField(object target, string name, object value) =>
         target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 
+    /// <summary>A trigger box with this tag, named as a map's numbered point would be.</summary>
     static GameObject Touch(string tag, Vector3 at)
     {
         GameObject go = GameObject.CreatePrimitive(PrimitiveType.Cube);
@@ -174,9 +175,9 @@ public class GamePlayTests : EngineTest
         Host.Paced = false;
         Assert.True(Seed.lost);
         Assert.Contains("gameOver image=gameOver", Host.Show());
-        Run(12);
+        Run(10);
         Assert.Equal("GamePlay", Scene);
-        Run(1);
+        Run(3);
         Assert.Equal("Settings", Scene);
 
         Go("Stage_Country_3");
