@@ -255,8 +255,6 @@ public class GamePlayTests : EngineTest
         try
         {
             HttpClient.DefaultProxy = new WebProxy("http://" + server.LocalEndpoint);
-            foreach (string name in new[] { "m_StoreController", "m_StoreExtensionProvider" })
-                typeof(Purchaser).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             UnityPurchasing.MarkPaidForTest("ghostrain");
             Host.Paced = true;
             Host.Start("Settings");
@@ -271,7 +269,6 @@ public class GamePlayTests : EngineTest
             Host.Paced = false;
             server.Stop();
             HttpClient.DefaultProxy = proxy;
-            UnityPurchasing.ClearPaidForTest();
         }
         Host.Execute("click btn_back");
         Host.Execute("click btn_stages");

@@ -3,7 +3,6 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -19,10 +18,6 @@ public class ShopTests : EngineTest, IDisposable
     {
         Host.Paced = true;
         HttpClient.DefaultProxy = new WebProxy("http://" + server.LocalEndpoint);
-        foreach (string name in new[] { "m_StoreController", "m_StoreExtensionProvider" })
-            typeof(Purchaser).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        Purchaser.kProductIDNonConsumable = "infinitecoal";
-        UnityPurchasing.ClearPaidForTest();
     }
 
     public new void Dispose()
