@@ -181,7 +181,6 @@ public static class GamePlayScene
             go.AddComponent<SmokeController>().follow = parts[9];
         }
         var camera = new GameObject("Main Camera");
-        camera.AddComponent<Camera>();
         camera.AddComponent<CameraController>().follow = car;
         GameObject background = Mesh("Background", null);
         background.transform.position = new Vector3(0, 20, 60);

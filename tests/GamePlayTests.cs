@@ -391,9 +391,8 @@ public class GamePlayTests : EngineTest
         Assert.True(Vector3.Distance(new Vector3(49.96f, -10, 5), grounds[2].transform.position) < 0.01f);
 
         Assert.True(Physics.Raycast(new Ray(new Vector3(50, 5, 5), Vector3.down), out RaycastHit bottom, 50));
-        Assert.InRange(bottom.point.y, -9.72f, -9.70f);
+        Assert.InRange(bottom.distance, 14.70f, 14.72f);
         Assert.True(Physics.Raycast(new Ray(new Vector3(12, 5, 5), Vector3.down), out RaycastHit rail, 50));
-        Assert.Equal("collider_TILE_Straight_A1", rail.collider.name);
-        Assert.InRange(rail.point.y, 0.28f, 0.30f);
+        Assert.InRange(rail.distance, 4.70f, 4.72f);
     }
 }

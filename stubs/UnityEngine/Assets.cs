@@ -82,29 +82,22 @@ namespace UnityEngine
     {
         readonly byte[] data;
         internal TextAsset(byte[] data) { this.data = data; }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
         public string text => Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
         public byte[] bytes => data;
         public override string ToString() => text;
     }
 
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum TextureWrapMode { Repeat, Clamp }
-    public enum FilterMode { Point, Bilinear, Trilinear }
 
     public class Texture : Object
     {
         public virtual int width { get; protected set; }
         public virtual int height { get; protected set; }
-        public TextureWrapMode wrapMode;
-        public FilterMode filterMode = FilterMode.Bilinear;
     }
 
     public class Texture2D : Texture
     {
         Color[] pixels;
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+        public Texture2D(int width, int height)
         {
             this.width = width; this.height = height;
             pixels = new Color[width * height];
@@ -129,8 +122,6 @@ namespace UnityEngine
         {
             if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c;
         }
-        public Color[] GetPixels() => (Color[])pixels.Clone();
-        public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
         public void Apply() { }
         internal override Object CloneAsset()
         {
@@ -142,39 +133,30 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture.name };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { name = texture.name };
     }
 
     public class Font : Object
     {
-        public Font() { }
-        public Font(string name) { this.name = name; }
     }
 
     public class AudioClip : Object
     {
         public float length { get; private set; }
-        public int samples { get; private set; }
-        public int frequency { get; private set; }
         /// <summary>Reads the length from a RIFF/WAVE header (fmt's byte rate and the data chunk's size).</summary>
         internal static AudioClip FromWav(byte[] d)
         {
             var clip = new AudioClip();
-            int byteRate = 0, channels = 1, bits = 16;
+            int byteRate = 0;
             for (int p = 12; p + 8 <= d.Length;)
             {
                 string id = Encoding.ASCII.GetString(d, p, 4);
                 int size = BitConverter.ToInt32(d, p + 4);
-                if (id == "fmt ") { channels = BitConverter.ToInt16(d, p + 10); clip.frequency = BitConverter.ToInt32(d, p + 12); byteRate = BitConverter.ToInt32(d, p + 16); bits = BitConverter.ToInt16(d, p + 22); }
+                if (id == "fmt ") byteRate = BitConverter.ToInt32(d, p + 16);
                 if (id == "data")
                 {
                     int len = Math.Min(size, d.Length - p - 8);
                     clip.length = byteRate > 0 ? (float)len / byteRate : 0f;
-                    clip.samples = channels * bits / 8 > 0 ? len / (channels * bits / 8) : 0;
                     break;
                 }
                 p += 8 + size + (size & 1);

@@ -49,7 +49,6 @@ namespace UnityEngine
             pendingScene = name;
             SwitchScene();
         }
-        public static IEnumerable<GameObject> Roots => roots.Where(Object.Alive).ToArray();
 
         internal static IEnumerable<GameObject> SceneObjects() => roots.ToArray().SelectMany(r => r.transform.Descendants(true)).Where(Object.Alive);
 
@@ -105,7 +104,6 @@ namespace UnityEngine
             Input.EndFrame();
             ProcessDestroys();
             SwitchScene();
-            Time.frameCount++;
         }
 
         static void StartPending()
@@ -158,7 +156,7 @@ namespace UnityEngine
             if (pendingScene == null) return;
             string name = pendingScene;
             pendingScene = null;
-            if (!scenes.TryGetValue(name, out Action builder)) { Debug.LogError("Scene '" + name + "' couldn't be loaded"); return; }
+            if (!scenes.TryGetValue(name, out Action builder)) { Debug.Log("Scene '" + name + "' couldn't be loaded"); return; }
             foreach (GameObject r in roots.ToArray()) if (!r.keep) DestroyNow(r);
             activeScene = name;
             builder();
@@ -187,7 +185,7 @@ namespace UnityEngine
             {
                 go.transform.BecomeRect();
                 var r = (RectTransform)go.transform;
-                r.sizeDelta = sr.sizeDelta; r.anchorMin = sr.anchorMin; r.anchorMax = sr.anchorMax; r.pivot = sr.pivot;
+                r.sizeDelta = sr.sizeDelta;
             }
             Transform t = go.transform, st = src.transform;
             t.localPosition = st.localPosition; t.localRotation = st.localRotation; t.localScale = st.localScale;
@@ -257,7 +255,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal bool done;
         internal object waitingOn;
 
@@ -301,13 +298,10 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
-        public static int frameCount { get; internal set; }
-        public static float realtimeSinceStartup => (float)(DateTime.Now - start).TotalSeconds;
-        static DateTime start = DateTime.Now;
-        internal static void Reset() { time = 0; deltaTime = 0; timeScale = 1; fixedDeltaTime = 0.02f; frameCount = 0; }
+        internal static void Reset() { time = 0; deltaTime = 0; timeScale = 1; fixedDeltaTime = 0.02f; }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, A = 97, D = 100, S = 115, W = 119 }
+    public enum KeyCode { None = 0, Return = 13, Space = 32, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276 }
 
     public static class Input
     {
@@ -349,8 +343,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine(message);
-        public static void LogError(object message) => Console.WriteLine(message);
         public static void LogException(Exception e) => Console.WriteLine(e);
     }
 
@@ -377,10 +369,8 @@ namespace UnityEngine
         static Dictionary<string, string> Values { get { if (values == null) Reload(); return values; } }
         public static string GetString(string key) => Values.TryGetValue(key, out string v) ? v : "";
         public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
-        public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
-        public static void Save(bool _) => Save();
     }
 }
 
@@ -391,8 +381,6 @@ namespace UnityEngine.SceneManagement
         public string name { get; internal set; }
     }
 
-    public enum LoadSceneMode { Single, Additive }
-
     public static class SceneManager
     {
         public static Scene GetActiveScene() => new Scene { name = Engine.activeScene };
@@ -400,7 +388,7 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string name)
         {
             Engine.pendingScene = name;
-            return new AsyncOperation { isDone = true, progress = 1f };
+            return new AsyncOperation { isDone = true };
         }
     }
 }
@@ -410,7 +398,5 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
-        public bool allowSceneActivation = true;
     }
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
         string objName = "";
 
         public virtual string name { get { return objName; } set { objName = value; } }
-        public int GetInstanceID() => id;
         internal static bool Alive(Object o) => !ReferenceEquals(o, null) && !o.destroyed;
 
         public static bool operator ==(Object a, Object b)
@@ -77,7 +76,6 @@ namespace UnityEngine
     }
 
     public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class GameObject : Object
     {
@@ -103,9 +101,7 @@ namespace UnityEngine
 
         public GameObject gameObject => this;
         public Transform transform => (Transform)components[0];
-        public bool activeSelf => activeSelf_;
         public bool activeInHierarchy => Alive(this) && activeSelf_ && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
         public void SetActive(bool value)
         {
             activeSelf_ = value;
@@ -123,8 +119,6 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
             components.Add(c);
-            foreach (RequireComponent r in type.GetCustomAttributes<RequireComponent>(true))
-                if (GetComponent(r.type) == null) AddComponent(r.type);
             c.OnAdded();
             Engine.Awaken(c);
             return c;
@@ -140,12 +134,6 @@ namespace UnityEngine
                 if (includeInactive || g.activeInHierarchy) list.AddRange(g.GetComponents<T>());
             return list.ToArray();
         }
-        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (Component c in components.ToArray())
-                if (c is MonoBehaviour m) m.Invoke(method, value);
-        }
-        public bool CompareTag(string t) => tag == t;
 
         public static GameObject Find(string name)
         {
@@ -164,8 +152,7 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.SceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
+        public static GameObject FindGameObjectWithTag(string tag) => Engine.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
 
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
@@ -175,13 +162,6 @@ namespace UnityEngine
             go.AddComponent<BoxCollider>();
             return go;
         }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public class RequireComponent : Attribute
-    {
-        public Type type;
-        public RequireComponent(Type type) { this.type = type; }
     }
 
     public class Component : Object
@@ -201,20 +181,17 @@ namespace UnityEngine
             for (Transform t = transform; t != null; t = t.parent) if (t.GetComponent<T>() is T c) return c;
             return default;
         }
-        public bool CompareTag(string t) => gameObject.tag == t;
-        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject.SendMessage(method, value, options);
     }
 
     public class Behaviour : Component
     {
         public bool enabled = true;
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
+        internal bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started;
-        public bool useGUILayout = true;
 
         public static void print(object message) => Debug.Log(message);
 
@@ -225,34 +202,6 @@ namespace UnityEngine
             co.Step();
             return co;
         }
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo m = Engine.FindMethod(GetType(), methodName);
-            var co = StartCoroutine((IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }));
-            co.methodName = methodName;
-            return co;
-        }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine c in Engine.coroutines) if (c.owner == this && c.methodName == methodName) c.done = true;
-        }
-        public void StopCoroutine(Coroutine co) { if (co != null) co.done = true; }
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in Engine.coroutines) if (ReferenceEquals(c.owner, this)) c.done = true;
-        }
-        public void Invoke(string methodName, float time) => StartCoroutine(Delay(methodName, time));
-        IEnumerator Delay(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Invoke(methodName, null);
-        }
-        internal void Invoke(string methodName, object arg)
-        {
-            MethodInfo m = Engine.FindMethod(GetType(), methodName);
-            if (m == null) return;
-            m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { arg });
-        }
+        public Coroutine StartCoroutine(string methodName) => StartCoroutine((IEnumerator)Engine.FindMethod(GetType(), methodName).Invoke(this, null));
     }
 }

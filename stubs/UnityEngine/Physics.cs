@@ -13,41 +13,24 @@ namespace UnityEngine
         FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
         FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
     }
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
 
     public class Rigidbody : Component
     {
         public float mass = 1f;
-        public float drag;
-        public float angularDrag = 0.05f;
         public Vector3 velocity;
-        public Vector3 angularVelocity;
         public bool useGravity = true;
         public bool isKinematic;
         public RigidbodyConstraints constraints;
-        public Vector3 centerOfMass;
         internal Vector3 force;
-        public void AddForce(Vector3 f) => AddForce(f, ForceMode.Force);
-        public void AddForce(Vector3 f, ForceMode mode)
-        {
-            switch (mode)
-            {
-                case ForceMode.Force: force += f; break;
-                case ForceMode.Acceleration: force += f * mass; break;
-                case ForceMode.Impulse: velocity += f / mass; break;
-                case ForceMode.VelocityChange: velocity += f; break;
-            }
-        }
+        public void AddForce(Vector3 f) => force += f;
         public void AddRelativeForce(Vector3 f) => AddForce(transform.rotation * f);
-        public void AddRelativeForce(Vector3 f, ForceMode mode) => AddForce(transform.rotation * f, mode);
-        public void MovePosition(Vector3 p) => transform.position = p;
     }
 
     public class Collider : Component
     {
         public bool enabled = true;
         public bool isTrigger;
-        public Rigidbody attachedRigidbody
+        internal Rigidbody attachedRigidbody
         {
             get { for (Transform t = transform; t != null; t = t.parent) { var rb = t.GetComponent<Rigidbody>(); if (rb != null) return rb; } return null; }
         }
@@ -113,15 +96,13 @@ namespace UnityEngine
     {
         public Vector3 origin, direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float d) => origin + direction * d;
+        internal Vector3 GetPoint(float d) => origin + direction * d;
     }
 
     public struct RaycastHit
     {
         public float distance;
-        public Vector3 point;
-        public Collider collider;
-        public Transform transform => collider?.transform;
+        internal Collider collider;
     }
 
     public static class Physics
@@ -141,11 +122,10 @@ namespace UnityEngine
             {
                 if (c.isTrigger || c.Contains(ray.origin)) continue;
                 if (c.Raycast(ray, maxDistance, out float d) && d < hit.distance)
-                    hit = new RaycastHit { distance = d, point = ray.GetPoint(d), collider = c };
+                    hit = new RaycastHit { distance = d, collider = c };
             }
             return hit.collider != null;
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) => Raycast(new Ray(origin, direction), out _, maxDistance);
 
         static bool Overlap(Bounds a, Bounds b) =>
             Math.Abs(a.center.x - b.center.x) * 2 <= a.size.x + b.size.x &&
@@ -167,7 +147,7 @@ namespace UnityEngine
                 if (!rb.isKinematic)
                 {
                     Vector3 a = rb.force / rb.mass + (rb.useGravity ? gravity : Vector3.zero);
-                    rb.velocity = (rb.velocity + a * dt) * Math.Max(0f, 1f - rb.drag * dt);
+                    rb.velocity += a * dt;
                     if ((rb.constraints & RigidbodyConstraints.FreezePositionX) != 0) rb.velocity.x = 0;
                     if ((rb.constraints & RigidbodyConstraints.FreezePositionY) != 0) rb.velocity.y = 0;
                     if ((rb.constraints & RigidbodyConstraints.FreezePositionZ) != 0) rb.velocity.z = 0;

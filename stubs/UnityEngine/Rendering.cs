@@ -22,9 +22,8 @@ namespace UnityEngine
             shader = source.shader; color = source.color; name = source.name;
             foreach (var t in source.textures) textures[t.Key] = t.Value;
         }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+        public Texture mainTexture => textures.TryGetValue("_MainTex", out Texture t) ? t : null;
         public void SetTexture(string property, Texture texture) => textures[property] = texture;
-        public Texture GetTexture(string property) => textures.TryGetValue(property, out Texture t) ? t : null;
     }
 
     public class Mesh : Object
@@ -34,8 +33,7 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        public Mesh sharedMesh;
-        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
+        public Mesh mesh;
     }
 
     public class Renderer : Component
@@ -64,7 +62,7 @@ namespace UnityEngine
             get
             {
                 MeshFilter mf = GetComponent<MeshFilter>();
-                Bounds b = mf != null && mf.sharedMesh != null ? mf.sharedMesh.bounds : new Bounds(Vector3.zero, Vector3.zero);
+                Bounds b = mf != null && mf.mesh != null ? mf.mesh.bounds : new Bounds(Vector3.zero, Vector3.zero);
                 return new Bounds(transform.TransformPoint(b.center), Vector3.Scale(b.size, Abs(transform.lossyScale)));
             }
         }
@@ -73,10 +71,7 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer
-    {
-        public Mesh sharedMesh;
-    }
+    public class SkinnedMeshRenderer : Renderer { }
 
     public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
 
@@ -91,11 +86,9 @@ namespace UnityEngine
         internal float startedAt;
         internal bool playing;
         public AnimationClip clip { get; internal set; }
-        public string name => clip.name;
         public float length => clip.length;
-        public float speed = 1f;
         public WrapMode wrapMode;
-        public float time { get { return playing ? (Time.time - startedAt) * speed : 0f; } set { startedAt = Time.time - value / speed; } }
+        public float time => playing ? Time.time - startedAt : 0f;
     }
 
     /// <summary>Legacy animation: clips by name, each with a length; playing one starts its clock.</summary>
@@ -103,8 +96,6 @@ namespace UnityEngine
     {
         public List<AnimationClip> clips = new List<AnimationClip>();
         Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-        public AnimationClip clip;
-        public bool playAutomatically = true;
         public AnimationState this[string name]
         {
             get
@@ -118,9 +109,7 @@ namespace UnityEngine
                 return s;
             }
         }
-        public bool isPlaying => states.Values.Any(s => s.playing && (s.time < s.length || s.wrapMode == WrapMode.Loop));
         public bool IsPlaying(string name) => this[name] is AnimationState s && s.playing && (s.time < s.length || s.wrapMode == WrapMode.Loop);
-        public bool Play() => clip != null && Play(clip.name);
         /// <summary>Stops the others; a clip still playing goes on without rewinding.</summary>
         public bool Play(string name)
         {
@@ -132,8 +121,6 @@ namespace UnityEngine
             if (!running) s.startedAt = Time.time;
             return true;
         }
-        public void CrossFade(string name) => Play(name);
-        public void Stop() { foreach (AnimationState o in states.Values) o.playing = false; }
         public void AddClip(AnimationClip c, string name) { c.name = name; clips.Add(c); }
         internal override void OnAdded() { states = new Dictionary<string, AnimationState>(); }
     }
@@ -142,9 +129,6 @@ namespace UnityEngine
     {
         internal bool emitting = true;
         public EmissionModule emission => new EmissionModule { system = this };
-        public bool isPlaying => emitting;
-        public void Play() => emitting = true;
-        public void Stop() => emitting = false;
 
         public struct EmissionModule
         {
@@ -153,32 +137,20 @@ namespace UnityEngine
         }
     }
 
-    public class Camera : Behaviour
-    {
-        public static Camera main => FindObjectOfType<Camera>();
-    }
-
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public bool playOnAwake = true;
         public bool loop;
-        public bool mute;
-        public float volume = 1f;
-        public float pitch = 1f;
         float startedAt = -1f;
         bool playing;
         public bool isPlaying => playing && clip != null && (loop || Time.time - startedAt < clip.length);
-        public float time => playing ? Time.time - startedAt : 0f;
         public void Play() { playing = true; startedAt = Time.time; }
-        public void PlayOneShot(AudioClip c) { }
         public void Stop() { playing = false; }
-        public void Pause() { playing = false; }
     }
 
     public class AudioListener : Behaviour
     {
         public static float volume = 1f;
-        public static bool pause;
     }
 }

@@ -144,7 +144,6 @@ namespace UnityStandardAssets.Vehicles.Car
         public float fullTorqueForce = 30f;
         public float brakeForce = 40f;
         Rigidbody body;
-        public float CurrentSpeed => body == null ? 0f : body.velocity.magnitude;
 
         void Awake() { body = GetComponent<Rigidbody>(); }
 

@@ -10,7 +10,6 @@ namespace UnityEngine.Events
     {
         readonly List<Action> listeners = new List<Action>();
         public void AddListener(Action a) => listeners.Add(a);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke() { foreach (Action a in listeners.ToArray()) a(); }
         object ICopyOnInstantiate.Copy(Component owner) => Activator.CreateInstance(GetType());
     }
@@ -18,7 +17,6 @@ namespace UnityEngine.Events
     {
         readonly List<Action<T>> listeners = new List<Action<T>>();
         public void AddListener(Action<T> a) => listeners.Add(a);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke(T v) { foreach (Action<T> a in listeners.ToArray()) a(v); }
         object ICopyOnInstantiate.Copy(Component owner) => Activator.CreateInstance(GetType());
     }
@@ -26,34 +24,29 @@ namespace UnityEngine.Events
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     public enum HorizontalWrapMode { Wrap, Overflow }
     public enum VerticalWrapMode { Truncate, Overflow }
-    public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode;
         internal override void OnAdded() { if (!(transform is RectTransform)) gameObject.AddComponent<RectTransform>(); }
     }
 
     public class CanvasRenderer : Component
     {
         float alpha = 1f, fadeFrom, fadeTo = 1f, fadeStart, fadeDuration;
-        bool realTime;
-        float Now => realTime ? Time.realtimeSinceStartup : Time.time;
+        /// <summary>The alpha, part way through a cross-fade (in game time).</summary>
         public float GetAlpha()
         {
             if (fadeDuration <= 0) return alpha;
-            return Mathf.Lerp(fadeFrom, fadeTo, (Now - fadeStart) / fadeDuration);
+            return Mathf.Lerp(fadeFrom, fadeTo, (Time.time - fadeStart) / fadeDuration);
         }
         public void SetAlpha(float a) { alpha = a; fadeDuration = 0; }
-        internal void Fade(float to, float duration, bool ignoreTimeScale)
+        internal void Fade(float to, float duration)
         {
             fadeFrom = GetAlpha(); fadeTo = to; alpha = to;
-            realTime = ignoreTimeScale;
-            fadeStart = Now; fadeDuration = duration;
+            fadeStart = Time.time; fadeDuration = duration;
         }
     }
 
@@ -64,8 +57,6 @@ namespace UnityEngine
         static readonly Dictionary<int, string> typed = new Dictionary<int, string>();
         static readonly HashSet<string> pressed = new HashSet<string>();
         static int textIndex;
-        public static Color color = Color.white;
-        public static int depth;
 
         public static IReadOnlyList<(Rect rect, Texture texture)> Drawn { get; private set; } = new List<(Rect, Texture)>();
         /// <summary>The host types into the N-th text control of the next OnGUI pass.</summary>
@@ -78,7 +69,6 @@ namespace UnityEngine
         internal static void EndFrame() { Drawn = drawing.ToList(); }
 
         public static void DrawTexture(Rect position, Texture image) => drawing.Add((position, image));
-        public static void DrawTexture(Rect position, Texture image, ScaleMode mode) => drawing.Add((position, image));
         public static string TextArea(Rect position, string text) => TextControl(text);
         public static string TextField(Rect position, string text) => TextControl(text);
         static string TextControl(string text)
@@ -88,7 +78,6 @@ namespace UnityEngine
             return text;
         }
         public static bool Button(Rect position, string text) => pressed.Remove(text);
-        public static void Label(Rect position, string text) { }
     }
 }
 
@@ -103,7 +92,7 @@ namespace UnityEngine.UI
         public Color color = Color.white;
         public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
         public RectTransform rectTransform => transform as RectTransform;
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => canvasRenderer.Fade(alpha, duration, ignoreTimeScale);
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => canvasRenderer.Fade(alpha, duration);
         internal override void OnAdded() { if (!(transform is RectTransform)) gameObject.AddComponent<RectTransform>(); }
     }
 
@@ -112,11 +101,6 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         public Texture texture;
-    }
-
-    public class Image : MaskableGraphic
-    {
-        public Sprite sprite;
     }
 
     public class Text : MaskableGraphic
@@ -128,13 +112,10 @@ namespace UnityEngine.UI
         public TextAnchor alignment;
         public HorizontalWrapMode horizontalOverflow;
         public VerticalWrapMode verticalOverflow;
-        public bool resizeTextForBestFit;
     }
 
     public class Selectable : UIBehaviour
     {
-        public bool interactable = true;
-        public Graphic targetGraphic;
     }
 
     public class Button : Selectable
@@ -162,7 +143,7 @@ namespace UnityEngine.UI
             {
                 if (on == value) return;
                 on = value;
-                if (grp != null && isActiveAndEnabled && (on || !grp.allowSwitchOff && !grp.AnyTogglesOn()))
+                if (grp != null && isActiveAndEnabled && (on || !grp.AnyTogglesOn()))
                 {
                     on = true;
                     foreach (Toggle other in grp.toggles.ToArray()) if (other != this && other.isActiveAndEnabled) other.isOn = false;
@@ -176,7 +157,6 @@ namespace UnityEngine.UI
     public class ToggleGroup : UIBehaviour
     {
         internal readonly List<Toggle> toggles = new List<Toggle>();
-        public bool allowSwitchOff;
         public bool AnyTogglesOn() => toggles.Any(t => t.isOn && t.isActiveAndEnabled);
     }
 
@@ -184,14 +164,13 @@ namespace UnityEngine.UI
     {
         public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged = new SliderEvent();
-        public float minValue = 0f, maxValue = 1f;
         float val;
         public float value
         {
             get { return val; }
             set
             {
-                float v = Mathf.Clamp(value, minValue, maxValue);
+                float v = Mathf.Clamp01(value);
                 if (v == val) return;
                 val = v;
                 onValueChanged.Invoke(v);
