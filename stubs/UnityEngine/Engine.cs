@@ -213,33 +213,33 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (skipFields.Contains(f.Name)) continue;
-                    f.SetValue(dst, Remap(f.GetValue(src), map, dst));
+                    f.SetValue(dst, Remap(f.GetValue(src), map));
                 }
         }
 
-        static object Remap(object v, Dictionary<object, object> map, Component owner)
+        static object Remap(object v, Dictionary<object, object> map)
         {
             if (v == null) return null;
             if (map.TryGetValue(v, out object m)) return m;
-            if (v is ICopyOnInstantiate c) return c.Copy(owner);
+            if (v is IFreshOnInstantiate) return Activator.CreateInstance(v.GetType());
             if (v is Array a && !(v is byte[]))
             {
                 var na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
-                for (int i = 0; i < a.Length; i++) na.SetValue(Remap(a.GetValue(i), map, owner), i);
+                for (int i = 0; i < a.Length; i++) na.SetValue(Remap(a.GetValue(i), map), i);
                 return na;
             }
             if (v is IList l && v.GetType().IsGenericType)
             {
                 var nl = (IList)Activator.CreateInstance(v.GetType());
-                foreach (object o in l) nl.Add(Remap(o, map, owner));
+                foreach (object o in l) nl.Add(Remap(o, map));
                 return nl;
             }
             return v;
         }
     }
 
-    /// <summary>A field value that a clone gets its own copy of.</summary>
-    internal interface ICopyOnInstantiate { object Copy(Component newOwner); }
+    /// <summary>A field value that a clone gets a fresh one of (a UI event's listeners are not copied).</summary>
+    internal interface IFreshOnInstantiate { }
 
     public class UnityException : Exception
     {

@@ -6,19 +6,17 @@ using System.Linq;
 
 namespace UnityEngine.Events
 {
-    public class UnityEvent : ICopyOnInstantiate
+    public class UnityEvent : IFreshOnInstantiate
     {
         readonly List<Action> listeners = new List<Action>();
         public void AddListener(Action a) => listeners.Add(a);
         public void Invoke() { foreach (Action a in listeners.ToArray()) a(); }
-        object ICopyOnInstantiate.Copy(Component owner) => Activator.CreateInstance(GetType());
     }
-    public class UnityEvent<T> : ICopyOnInstantiate
+    public class UnityEvent<T> : IFreshOnInstantiate
     {
         readonly List<Action<T>> listeners = new List<Action<T>>();
         public void AddListener(Action<T> a) => listeners.Add(a);
         public void Invoke(T v) { foreach (Action<T> a in listeners.ToArray()) a(v); }
-        object ICopyOnInstantiate.Copy(Component owner) => Activator.CreateInstance(GetType());
     }
 }
 
