@@ -26,7 +26,14 @@ public static class GamePlayScene
         Item("items/star_a/prf_Star", "Star");
         Item("items/mailbag/prf_MailBag", "MailBag");
         Item("items/charcoal/prf_CharcoalPile", "CharcoalPile");
-        Item("Prefabs/Obstacles/prf_RollingStone_A", "Stone").AddComponent<RollingStoneBehaviour>();
+        Item("skin/desert/prf_Balloon", "Balloon");
+        // The stone falls onto the track ahead; Initialize puts it at z = 0, so its box is long enough
+        // in z to reach the train's lane.
+        GameObject stone = Item("Prefabs/Obstacles/prf_RollingStone_A", "Stone");
+        stone.GetComponent<BoxCollider>().size = new Vector3(3, 3, 12);
+        stone.AddComponent<Rigidbody>().mass = 100f;
+        stone.AddComponent<RollingStoneBehaviour>();
+        Item("obstacles/prf_RollingPoint_A", "RollingStonePoint").GetComponent<BoxCollider>().size = new Vector3(1, 10, 10);
         foreach (string points in new[] { "p1", "p10", "p50", "m100" })
         {
             var go = new GameObject(points);

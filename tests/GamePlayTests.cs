@@ -57,17 +57,6 @@ public class GamePlayTests : EngineTest
     static void SetField(object target, string name, object value) =>
         target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 
-    /// <summary>A trigger box with this tag, named as a map's numbered point would be.</summary>
-    static GameObject Touch(string tag, Vector3 at)
-    {
-        GameObject go = GameObject.CreatePrimitive(PrimitiveType.Cube);
-        go.tag = tag;
-        go.name = tag + "_1";
-        go.transform.position = at;
-        go.GetComponent<BoxCollider>().isTrigger = true;
-        return go;
-    }
-
     [Fact]
     public void CountdownThenTheUpArrowDrivesTheTrainWhileTheClockRunsAndCoalBurns()
     {
@@ -324,24 +313,25 @@ public class GamePlayTests : EngineTest
     }
 
     [Fact]
-    public void BalloonHalvesTheScoreStonePushesAndAStonePointRollsItsStone()
+    public void TheBalloonHalvesTheScoreAndTheStonePointDropsAStoneThatPushesTheTrain()
     {
         Go("Stage_Desert_1", "desert");
-        Seed.score = 7;
-        Touch("Balloon", Car.position);
-        Run(0.1f);
-        Assert.Equal(4, Seed.score);
-
-        GameObject point = Touch("RollingStonePoint", Car.position);
-        Run(0.1f);
+        Host.Execute("down UpArrow");
+        RunUntil(() => Seed.score == 51);
         GameObject stone = GameObject.Find("prf_Rolling_Stone_A_1");
         Assert.Equal("Stone", stone.tag);
-        Assert.True(Vector3.Distance(point.transform.position + new Vector3(210, 90, -point.transform.position.z), stone.transform.position) < 0.01f);
+        RunUntil(() => Seed.score == 26);
+        Assert.True(Vector3.Distance(new Vector3(230, 2.5f, 0), stone.transform.position) < 0.1f);
 
-        Touch("Stone", Car.position);
-        Run(1 / 30f);
-        Vector3 v = Car.GetComponent<Rigidbody>().velocity;
-        Assert.True(v.y > 5 && v.z > 50);
+        Rigidbody train = Car.GetComponent<Rigidbody>();
+        RunUntil(() => train.velocity.z > 0);
+        Assert.InRange(Car.position.x, 220f, 232f);
+        Assert.InRange(train.velocity.z, 99f, 101f);
+        Assert.True(train.velocity.y > 5);
+
+        stone.transform.position = GameObject.Find("OBST_RollingPoint_A_1").transform.position;
+        Run(0.05f);
+        Assert.Null(GameObject.Find("prf_Rolling_Stone_A_1"));
     }
 
     [Fact]

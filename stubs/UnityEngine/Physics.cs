@@ -164,7 +164,7 @@ namespace UnityEngine
                 foreach (Collider c in all)
                 {
                     if (c == own || !(c.isTrigger || own.isTrigger) || c.attachedRigidbody == rb) continue;
-                    if (!Overlap(ob, c.bounds)) continue;
+                    if (!Overlap(ob, c.bounds) || now.Contains((c, own))) continue;
                     now.Add((own, c));
                     if (touching.Contains((own, c))) continue;
                     foreach (MonoBehaviour m in own.gameObject.GetComponents<MonoBehaviour>()) Engine.Send(m, "OnTriggerEnter", c);
