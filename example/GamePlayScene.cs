@@ -31,7 +31,7 @@ public static class GamePlayScene
         // in z to reach the train's lane.
         GameObject stone = Item("Prefabs/Obstacles/prf_RollingStone_A", "Stone");
         stone.GetComponent<BoxCollider>().size = new Vector3(3, 3, 12);
-        stone.AddComponent<Rigidbody>().mass = 100f;
+        stone.AddComponent<Rigidbody>();
         stone.AddComponent<RollingStoneBehaviour>();
         Item("obstacles/prf_RollingPoint_A", "RollingStonePoint").GetComponent<BoxCollider>().size = new Vector3(1, 10, 10);
         foreach (string points in new[] { "p1", "p10", "p50", "m100" })
