@@ -100,7 +100,10 @@ public class Host
         else go.GetComponent<Slider>().value = float.Parse(value, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>Calls a public method by name on the object's scripts, as a scene's event wiring would.</summary>
+    /// <summary>The methods that a scene wires to an event: the only ones that send calls.</summary>
+    static readonly MethodInfo[] Wired = { typeof(GamePlayScript).GetMethod("jumpTo") };
+
+    /// <summary>Calls a method that a scene wires to an event on the object's scripts, as that wiring would.</summary>
     public void Send(string args)
     {
         string[] p = args.Split(' ', 3);
@@ -109,14 +112,14 @@ public class Host
         bool called = false;
         foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
         {
-            MethodInfo m = mb.GetType().GetMethod(p[1], BindingFlags.Public | BindingFlags.Instance);
+            MethodInfo m = Array.Find(Wired, w => w.DeclaringType == mb.GetType() && w.Name == p[1]);
             if (m == null) continue;
             ParameterInfo[] ps = m.GetParameters();
             object[] values = ps.Length == 0 ? null : new[] { Convert.ChangeType(arg, ps[0].ParameterType, CultureInfo.InvariantCulture) };
             m.Invoke(mb, values);
             called = true;
         }
-        if (!called) throw new ArgumentException("no public method " + p[1] + " on " + p[0]);
+        if (!called) throw new ArgumentException("no method " + p[1] + " wired to an event on " + p[0]);
     }
 
     /// <summary>The active scene, every active object under each Canvas, then what OnGUI drew.</summary>

@@ -119,6 +119,8 @@ public class ShopTests : EngineTest, IDisposable
         OpenShop();
         Click("btn_shop_items");
         string unpaid = PlayerPrefs.GetString("infinitecoal");
+        foreach (string send in new[] { "Canvas set_OutputMessage Item bought", "cubeAppData set_InfiniteCoal True" })
+            Assert.Throws<ArgumentException>(() => Host.Send(send));
         Click("btn_buy");
         Assert.Equal("CONFIRM\n \"Infinite Coal\" \nPURCHASE FOR 1.99?", ConfirmText);
         Click("window_confirm/prf_button_yes");
