@@ -781,6 +781,7 @@ public class ShopScreen : OptionsAbstract
 			if(purch.OutputMessage == "Item bought")
 			{
 				PlayerPrefs.SetString("infinitecoal", "true");
+				appholderdata.InfiniteCoal = true;
 				if(confirmWindowMessage != null)
 				{
 					confirmWindowMessage.text = purchaseSucceeded[appholderdata.Language];

@@ -132,6 +132,13 @@ public class ShopTests : EngineTest, IDisposable
         Click("window_confirm/prf_button_yes");
         Assert.Equal("PURCHASE SUCCEEDED", ConfirmText);
         Assert.Equal("true", PlayerPrefs.GetString("infinitecoal"));
+
+        Click("window_confirm/prf_button_ok");
+        Assert.Null(GameObject.Find("window_confirm"));
+        Click("btn_back");
+        Click("btn_settings");
+        Click("btn_back");
+        Assert.Equal("True", PlayerPrefs.GetString("infinitecoal"));
     }
 
     [Fact]
