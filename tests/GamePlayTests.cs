@@ -25,6 +25,7 @@ public class GamePlayTests : EngineTest
     void Stage(string map = "Stage_Country_1", string skin = "country")
     {
         AppHolderData data = AppHolderData.TryGet();
+        Run(1 / 60f);
         data.SelectedLevelMap = map;
         data.SelectedMapSkin = skin;
         data.SavePlayerPrefs();
