@@ -61,7 +61,7 @@ public static class GamePlayScene
         Engine.RegisterPrefab("obstacles/prf_Cow", cow);
         Animation anim = cow.AddComponent<Animation>();
         foreach (string clip in new[] { "CowSleep", "CowLookSide", "CowFear", "CowAvoid", "CowAngel", "CowFinish" })
-            anim.AddClip(new AnimationClip { length = 0.5f, wrapMode = clip == "CowSleep" || clip == "CowAvoid" ? WrapMode.Loop : WrapMode.Once }, clip);
+            anim.AddClip(new AnimationClip { length = 0.5f }, clip);
         cow.AddComponent<CowBehaviour>().avoidDist = 25f;
     }
 

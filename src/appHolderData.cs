@@ -84,7 +84,7 @@ public class AppHolderData : MonoBehaviour {
 		appHolder.audioListn = glObj.AddComponent<AudioListener> ();
 		appHolder.audioListn.enabled = true;
 		appHolder.LoadPlayerPrefs ();
-		if (string.IsNullOrEmpty (appHolder.Language)) {
+		if (string.IsNullOrEmpty (PlayerPrefs.GetString ("Language"))) {
 			appHolder.CreateDefaultData (appHolder);			
 		}
 	}

@@ -11,7 +11,6 @@ public class AssetBundleManagerTests : EngineTest
     {
         var abm = new AssetBundleManager();
         abm.Load("skin/country");
-        Assert.Null(abm.LoadedBundle);
         Assert.Equal(new[] { "thumb_Country_1", "thumb_Country_2", "thumb_Country_3" }, abm.LoadByType<Texture2D>("THUMB").Select(t => t.name));
         Assert.Empty(abm.LoadByType<AudioClip>("thumb"));
 

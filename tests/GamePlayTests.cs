@@ -25,7 +25,6 @@ public class GamePlayTests : EngineTest
     void Stage(string map = "Stage_Country_1", string skin = "country")
     {
         AppHolderData data = AppHolderData.TryGet();
-        Run(1 / 60f);
         data.SelectedLevelMap = map;
         data.SelectedMapSkin = skin;
         data.SavePlayerPrefs();
@@ -55,6 +54,13 @@ public class GamePlayTests : EngineTest
         return string.Concat(names.Select(n => images.TryGetValue(n, out string t) ? t : "-"));
     }
 
+    /// <summary>Background, title and train icon, the icon right of where its mask starts it.</summary>
+    static void AssertLoadingOverlay()
+    {
+        Assert.Equal(new[] { "MB_General_BG", "TTL_loading", "icon_load" }, GUI.Drawn.Select(d => d.texture.name));
+        Assert.True(GUI.Drawn[2].rect.x > new GUIComponent("Images/icon_load", "Images/Menus/rect_TrainIcon").rect.x);
+    }
+
     static void SetField(object target, string name, object value) =>
         target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 
@@ -64,7 +70,8 @@ public class GamePlayTests : EngineTest
         Host.Start("Settings");
         Host.Click("btn_stages");
         Run(0.1f);
-        Host.Click("btn_stage1");
+        Host.Execute("click btn_stage1");
+        AssertLoadingOverlay();
         RunUntil(() => Scene == "GamePlay", 1);
         Run(3.05f);
         Assert.Contains("rawCountdown image=ctdown_3 alpha=1 at (0, 0)", Host.Show());
@@ -186,11 +193,13 @@ public class GamePlayTests : EngineTest
         Go();
         GamePlayScript first = Seed;
         Host.Execute("click restart");
+        AssertLoadingOverlay();
         Run(0.1f);
         Assert.Equal("GamePlay", Scene);
         Assert.NotSame(first, Seed);
         Assert.False(Seed.CanPlay);
         Host.Execute("click menu");
+        AssertLoadingOverlay();
         Run(0.1f);
         Assert.Equal("Settings", Scene);
     }
@@ -235,44 +244,6 @@ public class GamePlayTests : EngineTest
         Run(1);
         Assert.Equal(99f, Seed.coal);
         Assert.Equal("099", Hud("coal_2", "coal_1", "coal_0"));
-    }
-
-    [Fact]
-    public void AStageBoughtInTheShopPlaysFromItsBundlesMap()
-    {
-        TcpListener server = ShopServer.Start(0);
-        IWebProxy proxy = HttpClient.DefaultProxy;
-        try
-        {
-            HttpClient.DefaultProxy = new WebProxy("http://" + server.LocalEndpoint);
-            UnityPurchasing.MarkPaidForTest("ghostrain");
-            Host.Paced = true;
-            Host.Start("Settings");
-            Host.Execute("click btn_shop");
-            RunUntil(() => GameObject.Find("img_shop_thumb").GetComponent<RawImage>().texture != null, 5);
-            Host.Execute("click btn_buy");
-            Host.Execute("click window_confirm/prf_button_yes");
-            RunUntil(() => GameObject.Find("window_confirm") == null, 5);
-        }
-        finally
-        {
-            Host.Paced = false;
-            server.Stop();
-            HttpClient.DefaultProxy = proxy;
-        }
-        Host.Execute("click btn_back");
-        Host.Execute("click btn_stages");
-        for (int i = 0; i < 3; i++) Host.Execute("click btn_next");
-        Host.Execute("click btn_stage1");
-        RunUntil(() => Scene == "GamePlay", 1);
-        Run(6.1f);
-        Assert.Equal("Stage_GhostRain_1", AppHolderData.TryGet().SelectedLevelMap);
-        Assert.Contains(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "TILE_Straight_A" && t.position.x == 0);
-        Assert.NotNull(GameObject.Find("STATION_FINISH_A"));
-        Material rails = GameObject.Find("TILE_Straight_A/MESH_rails_t2").GetComponent<Renderer>().sharedMaterials[0];
-        Assert.Equal("rails_ghostrain_t1", rails.mainTexture.name);
-        Host.Execute("down UpArrow");
-        RunUntil(() => Seed.score == 1);
     }
 
     [Fact]

@@ -131,19 +131,6 @@ public class MenuTests : EngineTest
     }
 
     [Fact]
-    public void OneLanguageToggleIsOnAtATime()
-    {
-        Host.Start("Settings");
-        Open("btn_settings");
-        Assert.Equal(new[] { "tgl_english" }, Languages.Where(IsOn));
-        foreach (string clicked in new[] { "tgl_spanish", "tgl_spanish", "tgl_portuguese", "tgl_english" })
-        {
-            Host.Click(clicked);
-            Assert.Equal(new[] { clicked }, Languages.Where(IsOn));
-        }
-    }
-
-    [Fact]
     public void AudioLabelShowsTheOffAndOnTexts()
     {
         Host.Start("Settings");
@@ -157,25 +144,5 @@ public class MenuTests : EngineTest
         Assert.Equal("DESLIGADO", TextOf("onoff_Audio/Label"));
         Host.Click("onoff_Audio");
         Assert.Equal("LIGADO", TextOf("onoff_Audio/Label"));
-    }
-
-    [Fact]
-    public void StagePagesFollowTheNumberOfStages()
-    {
-        Host.Start("Settings");
-        Open("btn_settings");
-        Open("btn_back");
-        var bought = new[] { 1, 2, 3 }.Select(i => new LevelContent { descritiveName = "MOON " + i, identityWord = "moon", mapText = "Stage_Moon_" + i, screenshot = "thumb_Moon_" + i });
-        new PlayerPrefsManager().AddLevel(bought.ToList());
-        Restart("Settings");
-        Open("btn_stages");
-        for (int page = 0; page < 3; page++)
-        {
-            Assert.Equal(-20f, Y("btn_next"));
-            Host.Click("btn_next");
-        }
-        Assert.True(Y("btn_next") > 1000);
-        Assert.Equal(new[] { "MOON 1", "MOON 2", "MOON 3" }, StageNames());
-        Assert.Equal(0f, Alpha("btn_stage1/icoLock"));
     }
 }

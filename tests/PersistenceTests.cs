@@ -8,7 +8,6 @@ public class PersistenceTests : EngineTest
     public void SavedSettingsAndProgressSurviveARestart()
     {
         AppHolderData.CreateNew();
-        Run(1 / 60f);
         Restart();
         AppHolderData first = AppHolderData.TryGet();
         Assert.Equal(9, first.levelContent.Count);

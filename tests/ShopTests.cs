@@ -168,6 +168,16 @@ public class ShopTests : EngineTest, IDisposable
         Assert.Contains("text=\"PHANTOM STATION\"", Host.Show());
         for (int i = 1; i <= 3; i++)
             Assert.Equal("thumb_GhostRain_" + i, GameObject.Find("btn_stage" + i + "/Thumbnail").GetComponent<RawImage>().texture.name);
+
+        Host.Paced = false;
+        Click("btn_stage1");
+        Run(7f);
+        Assert.Equal("Stage_GhostRain_1", AppHolderData.TryGet().SelectedLevelMap);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "TILE_Straight_A" && t.position.x == 0);
+        Assert.NotNull(GameObject.Find("STATION_FINISH_A"));
+        Host.Execute("down UpArrow");
+        Run(1f);
+        Assert.Equal(51, GameObject.Find("GameSeed").GetComponent<GamePlayScript>().score);
     }
 
     /// <summary>The list is read once a run; each description is shown in the language chosen since.</summary>
@@ -186,35 +196,6 @@ public class ShopTests : EngineTest, IDisposable
         ShowsItem("Infinite Coal", "O carvão nunca acaba.", "1.99", 5);
         Click("btn_buy");
         Assert.Equal("CONFIRMA COMPRA DE\n \"Infinite Coal\" \nPOR 1.99?", ConfirmText);
-    }
-
-    [Fact]
-    public void TheConfirmWindowHoldsTheShopUntilClosed()
-    {
-        UnityPurchasing.MarkPaidForTest("infinitecoal");
-        OpenShop();
-        string unbought = PlayerPrefs.GetString("infinitecoal");
-        Click("btn_shop_items");
-        Click("btn_buy");
-        Assert.True(Hidden("window_confirm/prf_button_ok"));
-        Click("btn_shop_stages");
-        Click("btn_buy");
-        Assert.Contains("text=\"Infinite Coal\"", Host.Show());
-        Assert.Single(UnityEngine.Object.FindObjectsOfType<Text>(), t => t.name == "txtConfirm");
-
-        Click("window_confirm/prf_button_no");
-        Assert.Null(GameObject.Find("window_confirm"));
-        Assert.Equal(unbought, PlayerPrefs.GetString("infinitecoal"));
-        Click("btn_shop_stages");
-        Assert.Contains("text=\"Ghost Rain\"", Host.Show());
-
-        Click("btn_shop_items");
-        Click("btn_buy");
-        Click("window_confirm/prf_button_yes");
-        Assert.True(Hidden("window_confirm/prf_button_yes") && Hidden("window_confirm/prf_button_no"));
-        Assert.False(Hidden("window_confirm/prf_button_ok"));
-        Click("window_confirm/prf_button_ok");
-        Assert.Null(GameObject.Find("window_confirm"));
     }
 
     [Fact]

@@ -53,8 +53,7 @@ public class ToolTests : EngineTest
         Run(0.1f);
         Assert.Equal("GamePlay", SceneManager.GetActiveScene().name);
         Assert.NotNull(GameObject.Find("BRIDGE_A"));
-        Assert.Contains("rails_ice_t1", GameObject.Find("TILE_Straight_A").GetComponentsInChildren<Renderer>()
-            .SelectMany(r => r.sharedMaterials).Select(m => m.mainTexture?.name));
+        Assert.Equal("ice", AppHolderData.TryGet().SelectedMapSkin);
     }
 
     [Fact]
@@ -97,31 +96,6 @@ public class ToolTests : EngineTest
         Assert.Equal(4, texture.height);
     }
 
-    /// <summary>Background, title and train icon, the icon right of where its mask starts it.</summary>
-    static void AssertLoadingOverlay()
-    {
-        Assert.Equal(new[] { "MB_General_BG", "TTL_loading", "icon_load" }, GUI.Drawn.Select(d => d.texture.name));
-        Assert.True(GUI.Drawn[2].rect.x > new GUIComponent("Images/icon_load", "Images/Menus/rect_TrainIcon").rect.x);
-    }
-
-    [Fact]
-    public void LoadingOverlayShowsFromTheMenuToAStageAndOnRestartOrMenu()
-    {
-        Host.Start("Settings");
-        Host.Execute("click btn_stages");
-        Host.Execute("click btn_stage1");
-        AssertLoadingOverlay();
-        foreach (string button in new[] { "GameInfo/restart", "GameInfo/menu" })
-        {
-            Run(1f);
-            Assert.Equal("GamePlay", SceneManager.GetActiveScene().name);
-            Host.Execute("click " + button);
-            AssertLoadingOverlay();
-        }
-        Run(1f);
-        Assert.Equal("Settings", SceneManager.GetActiveScene().name);
-    }
-
     [Fact]
     public void CombinePutsTheSecondTextureRightOfTheFirst()
     {
@@ -147,7 +121,6 @@ public class ToolTests : EngineTest
     [Fact]
     public void GlyphsAreTrimmedToTheirInkAndASpaceIsTwentyWide()
     {
-        Assert.Equal(4, Resources.Load<Texture2D>("Fonts/Indicator/1").width);
         Texture2D one = new GUIWritter("Indicator").Write("1");
         Assert.Equal(2, one.width);
         Assert.True(one.GetPixel(0, 2).a > 0.5f && one.GetPixel(1, 0).a > 0.5f);

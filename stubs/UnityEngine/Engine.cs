@@ -267,7 +267,6 @@ namespace UnityEngine
             if (w is Coroutine c) return c.done;
             if (w is AsyncOperation op) return op.isDone;
             if (w is WWW www) return www.isDone;
-            if (w is IEnumerator e) return true;
             return true;
         }
 
@@ -289,7 +288,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public static class Time
     {
@@ -297,11 +295,11 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float timeScale = 1f;
-        public static float fixedDeltaTime = 0.02f;
+        internal static float fixedDeltaTime = 0.02f;
         internal static void Reset() { time = 0; deltaTime = 0; timeScale = 1; fixedDeltaTime = 0.02f; }
     }
 
-    public enum KeyCode { None = 0, Return = 13, Space = 32, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276 }
+    public enum KeyCode { Return = 13, Space = 32, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276 }
 
     public static class Input
     {
@@ -326,7 +324,7 @@ namespace UnityEngine
         public static int height => 720;
     }
 
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor, WSAPlayerX86, WSAPlayerX64, WSAPlayerARM }
+    public enum RuntimePlatform { OSXPlayer, IPhonePlayer, Android, WSAPlayerX86 }
 
     public static class Application
     {
@@ -343,7 +341,7 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogException(Exception e) => Console.WriteLine(e);
+        internal static void LogException(Exception e) => Console.WriteLine(e);
     }
 
     /// <summary>Strings kept in a file under Application.persistentDataPath, written on every change.</summary>

@@ -10,7 +10,6 @@ namespace UnityEngine
     public enum RigidbodyConstraints
     {
         None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
         FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
     }
 
@@ -18,8 +17,8 @@ namespace UnityEngine
     {
         public float mass = 1f;
         public Vector3 velocity;
-        public bool useGravity = true;
-        public bool isKinematic;
+        internal bool useGravity = true;
+        internal bool isKinematic;
         public RigidbodyConstraints constraints;
         internal Vector3 force;
         public void AddForce(Vector3 f) => force += f;

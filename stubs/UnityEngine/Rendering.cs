@@ -22,7 +22,6 @@ namespace UnityEngine
             shader = source.shader; color = source.color; name = source.name;
             foreach (var t in source.textures) textures[t.Key] = t.Value;
         }
-        public Texture mainTexture => textures.TryGetValue("_MainTex", out Texture t) ? t : null;
         public void SetTexture(string property, Texture texture) => textures[property] = texture;
     }
 
@@ -73,12 +72,9 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
 
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
-
     public class AnimationClip : Object
     {
         public float length;
-        public WrapMode wrapMode;
     }
 
     public class AnimationState
@@ -87,7 +83,6 @@ namespace UnityEngine
         internal bool playing;
         public AnimationClip clip { get; internal set; }
         public float length => clip.length;
-        public WrapMode wrapMode;
         public float time => playing ? Time.time - startedAt : 0f;
     }
 
@@ -109,7 +104,7 @@ namespace UnityEngine
                 return s;
             }
         }
-        public bool IsPlaying(string name) => this[name] is AnimationState s && s.playing && (s.time < s.length || s.wrapMode == WrapMode.Loop);
+        public bool IsPlaying(string name) => this[name] is AnimationState s && s.playing && s.time < s.length;
         /// <summary>Stops the others; a clip still playing goes on without rewinding.</summary>
         public bool Play(string name)
         {

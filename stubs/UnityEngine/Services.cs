@@ -20,9 +20,9 @@ namespace UnityEngine.Advertisements
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { NonConsumable }
     public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum PurchaseFailureReason { PaymentDeclined }
     public enum PurchaseProcessingResult { Complete, Pending }
 
     public interface IPurchasingModule { }
@@ -50,10 +50,10 @@ namespace UnityEngine.Purchasing
     public class ConfigurationBuilder
     {
         internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
-        public static ConfigurationBuilder Instance(IPurchasingModule module, params IPurchasingModule[] more) => new ConfigurationBuilder();
+        public static ConfigurationBuilder Instance(IPurchasingModule module) => new ConfigurationBuilder();
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new ProductDefinition(id, type));
+            products.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -62,8 +62,7 @@ namespace UnityEngine.Purchasing
     {
         public string id { get; }
         public string storeSpecificId => id;
-        public ProductType type { get; }
-        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        public ProductDefinition(string id) { this.id = id; }
     }
 
     public class Product
@@ -106,7 +105,7 @@ namespace UnityEngine.Purchasing
             readonly List<ProductDefinition> defined;
             public Store(IStoreListener listener, List<ProductDefinition> defined) { this.listener = listener; this.defined = defined; }
             public ProductCollection products => new ProductCollection(() =>
-                defined.Concat(paid.Where(id => defined.All(d => d.id != id)).Select(id => new ProductDefinition(id, ProductType.NonConsumable)))
+                defined.Concat(paid.Where(id => defined.All(d => d.id != id)).Select(id => new ProductDefinition(id)))
                     .Select(d => new Product(d)));
             public void InitiatePurchase(Product product)
             {
@@ -140,9 +139,9 @@ namespace UnityStandardAssets.Vehicles.Car
     /// <summary>Drives the Rigidbody forward up to a top speed, brakes, and can freeze the body.</summary>
     public class CarController : MonoBehaviour
     {
-        public float topSpeed = 20f;
-        public float fullTorqueForce = 30f;
-        public float brakeForce = 40f;
+        internal float topSpeed = 20f;
+        internal float fullTorqueForce = 30f;
+        internal float brakeForce = 40f;
         Rigidbody body;
 
         void Awake() { body = GetComponent<Rigidbody>(); }

@@ -55,7 +55,7 @@ namespace UnityEngine
                 localRotation = parent_ == null ? value : Quaternion.Inverse(parent_.rotation) * value;
             }
         }
-        public Vector3 lossyScale => parent_ == null ? localScale : Vector3.Scale(parent_.lossyScale, localScale);
+        internal Vector3 lossyScale => parent_ == null ? localScale : Vector3.Scale(parent_.lossyScale, localScale);
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         internal Vector3 forward => rotation * Vector3.forward;
         internal Vector3 up => rotation * Vector3.up;

@@ -22,7 +22,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperCenter, MiddleCenter }
     public enum HorizontalWrapMode { Wrap, Overflow }
     public enum VerticalWrapMode { Truncate, Overflow }
 
@@ -89,7 +89,6 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
-        public RectTransform rectTransform => transform as RectTransform;
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => canvasRenderer.Fade(alpha, duration);
         internal override void OnAdded() { if (!(transform is RectTransform)) gameObject.AddComponent<RectTransform>(); }
     }
@@ -155,7 +154,7 @@ namespace UnityEngine.UI
     public class ToggleGroup : UIBehaviour
     {
         internal readonly List<Toggle> toggles = new List<Toggle>();
-        public bool AnyTogglesOn() => toggles.Any(t => t.isOn && t.isActiveAndEnabled);
+        internal bool AnyTogglesOn() => toggles.Any(t => t.isOn && t.isActiveAndEnabled);
     }
 
     public class Slider : Selectable
