@@ -109,7 +109,7 @@ public class AssetBundleManager {
 	
 	public Dictionary<string, T> GetDictionaryByType<T>(string assetGroup, string familyPrefix = "") where T: UnityEngine.Object {
 		Dictionary<string, T> loadedTypedObjects = new Dictionary<string, T> ();
-		if (loadedObjects != null) {
+		if (loadedObjects.Count > 0) {
 			foreach (UnityEngine.Object item in loadedObjects) {
 				if (item is T) {
 					if (familyPrefix.Length >=	item.name.Length) {
@@ -161,7 +161,9 @@ public class AssetBundleManager {
 		linksToLoad.Add ("desert");
 		foreach (string folder in folderNames)
 		{
-			linksToLoad.Add (folder);
+			if (!linksToLoad.Contains (folder)) {
+				linksToLoad.Add (folder);
+			}
 		}
 		
 		foreach(string folder in linksToLoad)
@@ -171,7 +173,7 @@ public class AssetBundleManager {
 			
 			foreach(UnityEngine.Object item in this.loadedObjects)
 			{
-				if(item.name.ToLower ().Contains ("thumb"))
+				if(item is Texture2D && item.name.ToLower ().Contains ("thumb"))
 				{
 					Texture2D aux = UnityEngine.Object.Instantiate (item) as Texture2D;
 					aux.name = aux.name.Replace ("(Clone)", String.Empty);

@@ -130,7 +130,7 @@ public class GUIComponent
         Sprite largeSprite = Sprite.Create(
             tex,
             new Rect(0, 0, tex.width, tex.height),
-            new Vector2(0, tex.height / 2));
+            new Vector2(0, 0.5f));
         return largeSprite;
     }
     public static Sprite TurnToSprite(string path) {

@@ -108,9 +108,9 @@ public class GUIWritter {
         c = s[0];
 
         string key = string.Empty;
-        // Digits and uppercase letters use themselves as the key. Every other character must be in
+        // Digits and letters use their uppercase as the key. Every other character must be in
         // charFileName, or the indexer throws.
-        if (listAlphaNum.Contains(c))
+        if (listAlphaNum.Contains(char.ToUpper(c)))
         {
             key = c.ToString().ToUpper();
         }
@@ -223,10 +223,12 @@ public class GUIWritter {
             if (c != ' ')
             {
                 string key = GetKey(c);
-                this.Transfer(key, accX);
-                // The second pass looks up keys without the lowercase fallback, so a glyph found
-                // only in lowercase throws here.
-                accX += this.texChar[key].W;
+                if (!this.texChar.ContainsKey(key)) key = key.ToLower();
+                if (this.texChar.ContainsKey(key))
+                {
+                    this.Transfer(key, accX);
+                    accX += this.texChar[key].W;
+                }
             }
             else
             {

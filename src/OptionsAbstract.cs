@@ -4,6 +4,7 @@ using System;
 using System.Xml;
 using UnityEngine.UI;
 using System.Linq;
+using System.Globalization;
 using Object = UnityEngine.Object;
 
 /// <summary>
@@ -120,12 +121,11 @@ public abstract class OptionsAbstract  {
 		foreach (XmlElement obj in title){
 			GUIProps gprop = new GUIProps();
 
-			// float.Parse follows the current culture, so the numbers in the XML must use that
-			// culture's decimal separator.
-			float x = float.Parse(obj.SelectSingleNode("x").InnerText );
-			float y = float.Parse(obj.SelectSingleNode("y").InnerText );
-			float w = float.Parse(obj.SelectSingleNode("w").InnerText );
-			float h = float.Parse(obj.SelectSingleNode("h").InnerText );
+			// The numbers in the XML use a dot, whatever the device's culture.
+			float x = float.Parse(obj.SelectSingleNode("x").InnerText, CultureInfo.InvariantCulture );
+			float y = float.Parse(obj.SelectSingleNode("y").InnerText, CultureInfo.InvariantCulture );
+			float w = float.Parse(obj.SelectSingleNode("w").InnerText, CultureInfo.InvariantCulture );
+			float h = float.Parse(obj.SelectSingleNode("h").InnerText, CultureInfo.InvariantCulture );
 			
 			// the PNG node can either exist or not
 			XmlNode nodeImageFile = obj.SelectSingleNode("imageFileName");

@@ -33,14 +33,14 @@ public class PlayerPrefsManager
 	public bool InfiniteCoal {get; set; } //Hack Feature - Low Consumption
 
 	/// <summary>
-	/// Defaults for a first run; the Language and languageName values here do not agree.
+	/// Defaults for a first run.
 	/// </summary>
 	public void Default()
 	{
 		this.SelectedLevelMap = string.Empty;
 		this.SelectedMapSkin = "country";
 		this.Language = "ENG";
-		this.languageName = "Portuguese";
+		this.languageName = "English";
 		this.Train = "MAD BARON";
 		this.AudioOn = true;
 		this.AudioVolume = 0.5f;
@@ -204,7 +204,11 @@ public class PlayerPrefsManager
 			completedTrainContent+=completedTrainValues;
 		}
 		
-		// setCompleted is never filled, so CompletedLevels is always saved empty.
+		foreach(string setVessel in this.CompletedLevels ?? new List<string>())
+		{
+			setCompleted += setVessel + ";";
+		}
+		
 		if(setCompleted != string.Empty)
 		{
 			setCompleted = setCompleted.Substring(0,setCompleted.Length-1);

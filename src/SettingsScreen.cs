@@ -18,9 +18,8 @@ public class SettingsScreen : OptionsAbstract {
 	}
 	
 	public override void Load(){
-		// When the canvas already has a ToggleGroup, togGroup stays null and the language toggles
-		// below get no group.
-		if (appCanvas.gameObject.GetComponent<ToggleGroup>() == null){
+		togGroup = appCanvas.gameObject.GetComponent<ToggleGroup>();
+		if (togGroup == null){
 			togGroup = appCanvas.gameObject.AddComponent<ToggleGroup>();
 		}
 		
@@ -46,9 +45,9 @@ public class SettingsScreen : OptionsAbstract {
 
 		toggAudio = activeItems[8].GetComponent<Toggle>();
 
-		togEnglish.onValueChanged.AddListener((bool b) => {this.ClickLanguage("English", "ENG");});
-		togPortuguese.onValueChanged.AddListener((bool b) => {this.ClickLanguage("Portuguese", "POR");});
-		togSpanish.onValueChanged.AddListener((bool b) => {this.ClickLanguage("Spanish", "ESP");});
+		togEnglish.onValueChanged.AddListener((bool b) => {if (b) this.ClickLanguage("English", "ENG");});
+		togPortuguese.onValueChanged.AddListener((bool b) => {if (b) this.ClickLanguage("Portuguese", "POR");});
+		togSpanish.onValueChanged.AddListener((bool b) => {if (b) this.ClickLanguage("Spanish", "ESP");});
 		// Listeners are attached first, so switching on the saved language calls ClickLanguage and
 		// rewrites the same values.
 		switch (appholderdata.Language)

@@ -234,9 +234,9 @@ public class ShopScreen : OptionsAbstract
 	{
 		if(!blockedScreen)
 		{
-			GameObject.Destroy(itemName);
-			GameObject.Destroy(itemDescription);
-			GameObject.Destroy(itemPrice);
+			GameObject.Destroy(itemName.gameObject);
+			GameObject.Destroy(itemDescription.gameObject);
+			GameObject.Destroy(itemPrice.gameObject);
 
 			audioholder.Play("MenuItem1");
 			this.UnloadScreen();
@@ -375,9 +375,9 @@ public class ShopScreen : OptionsAbstract
 			foreach(XmlElement node in docNode)
 			{
 				ItemBuy itemBuy = new ItemBuy();
-				itemBuy.Category = node.ParentNode.Attributes["id"].Name;
+				itemBuy.Category = node.ParentNode.Attributes["id"].Value;
 				itemBuy.Name = node.SelectSingleNode("name").InnerText;
-				itemBuy.Price = decimal.Parse(node.SelectSingleNode("price").InnerText);
+				itemBuy.Price = decimal.Parse(node.SelectSingleNode("price").InnerText, System.Globalization.CultureInfo.InvariantCulture);
 				itemBuy.BundleURL = node.SelectSingleNode("bundleurl").InnerText;
 				itemBuy.ThumbURL = node.SelectSingleNode("thumbnail").InnerText;		
 				
@@ -524,7 +524,7 @@ public class ShopScreen : OptionsAbstract
 			www.Dispose();
 		}
 		{				
-			if(string.IsNullOrEmpty(www.text))
+			if(failed || string.IsNullOrEmpty(www.text))
 			{
 				ShowConnectionError();
 			}
@@ -563,7 +563,7 @@ public class ShopScreen : OptionsAbstract
 					yield return null;
 				}				
 
-				if(imgFail)
+				if(!www.isDone)
 				{
 					www.Dispose();
 					yield return www;
@@ -593,7 +593,7 @@ public class ShopScreen : OptionsAbstract
 					yield return null;
 				}
 				
-				if(imgFail)
+				if(!www.isDone)
 				{
 					www.Dispose();
 					yield return www;
@@ -623,7 +623,7 @@ public class ShopScreen : OptionsAbstract
 					yield return null;
 				}		
 				
-				if(imgFail)
+				if(!www.isDone)
 				{
 					www.Dispose();
 					yield return www;

@@ -244,10 +244,9 @@ public class AppHolderData : MonoBehaviour {
 				return appData;
 			}
 
-			// A tagged object without the component gets a second object created;
-			// FindGameObjectWithTag may then return either one.
+			// A tagged object without the component gets a second object created.
 			AppHolderData.CreateNew();
-			glObj = GameObject.FindGameObjectWithTag("GameController");
+			glObj = FindObjectOfType<AppHolderData>().gameObject;
 			appData = glObj.GetComponent<AppHolderData>();
 
 			return (appData);

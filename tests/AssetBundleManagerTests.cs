@@ -26,7 +26,10 @@ public class AssetBundleManagerTests : EngineTest
         string skinDir = Path.Combine(Application.persistentDataPath, "skin");
         Directory.CreateDirectory(skinDir);
         using (ZipArchive zip = ZipFile.Open(Path.Combine(skinDir, "moon"), ZipArchiveMode.Create))
+        {
             zip.CreateEntryFromFile(Path.Combine(Resources.Root, "skin", "country", "thumb_Country_1.png"), "thumb_Moon_1.png");
+            using (StreamWriter credits = new StreamWriter(zip.CreateEntry("thumbs.txt").Open())) credits.Write("not a thumb");
+        }
 
         var shots = new AssetBundleManager().GetScreenshots("skin");
         Assert.Contains("thumb_Moon_1", shots.Keys);
@@ -34,5 +37,10 @@ public class AssetBundleManagerTests : EngineTest
         Assert.Equal(10, shots.Count);
         Assert.All(shots, s => Assert.Equal(s.Key, s.Value.name));
         Assert.NotSame(Resources.Load<Texture2D>("skin/country/thumb_Country_1"), shots["thumb_Country_1"]);
+
+        // A saved bundle named like a built-in skin takes its place.
+        using (ZipArchive zip = ZipFile.Open(Path.Combine(skinDir, "ice"), ZipArchiveMode.Create))
+            zip.CreateEntryFromFile(Path.Combine(Resources.Root, "skin", "ice", "thumb_Ice_1.png"), "thumb_Ice_1.png");
+        Assert.Equal(8, new AssetBundleManager().GetScreenshots("skin").Count);
     }
 }

@@ -45,8 +45,10 @@ public class MenuTests : EngineTest
     public void ChosenLanguageAudioAndVolumeSurviveARestart()
     {
         Host.Start("Settings");
+        GameObject.Find("Canvas").AddComponent<ToggleGroup>();
         Open("btn_settings");
         Host.Click("tgl_portuguese");
+        Assert.Equal(new[] { "tgl_portuguese" }, Languages.Where(IsOn));
         Host.Click("onoff_Audio");
         Host.Execute("set sld_volume 0.8");
         Open("btn_back");

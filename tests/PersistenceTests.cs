@@ -25,5 +25,9 @@ public class PersistenceTests : EngineTest
         Assert.False(again.levelContent[1].locked);
         Assert.True(again.levelContent[2].locked);
         Assert.Equal(new[] { "MAD BARON", "BARONESS", "HIROSHI" }, again.trainContent.Select(t => t.descritiveName));
+
+        Restart();
+        new GameObject("Other").tag = "GameController";
+        Assert.Equal("BARONESS", AppHolderData.TryGet().SelectedTrain);
     }
 }

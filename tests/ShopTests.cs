@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -178,6 +179,19 @@ public class ShopTests : EngineTest, IDisposable
         Host.Execute("down UpArrow");
         Run(1f);
         Assert.Equal(51, GameObject.Find("GameSeed").GetComponent<GamePlayScript>().score);
+    }
+
+    [Fact]
+    public void PricesAreReadWithADotUnderAnyCulture()
+    {
+        CultureInfo device = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("pt-BR");
+        try
+        {
+            OpenShop();
+            ShowsItem("Ghost Rain", "Three stages in the rain.\\nMind the ghosts!", "0,99", 2);
+        }
+        finally { CultureInfo.CurrentCulture = device; }
     }
 
     /// <summary>The list is read once a run; each description is shown in the language chosen since.</summary>

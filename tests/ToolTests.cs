@@ -129,6 +129,9 @@ public class ToolTests : EngineTest
         Texture2D spaced = new GUIWritter("Indicator").Write("1 0");
         Assert.Equal(2 + 20 + 3, spaced.width);
         Assert.All(Enumerable.Range(2, 20), x => Assert.Equal(0f, spaced.GetPixel(x, 1).a));
+
+        // A letter is looked up in uppercase; one the font lacks takes no room.
+        Assert.Equal(2 + 3, new GUIWritter("Indicator").Write("1a0").width);
     }
 
     [Fact]
