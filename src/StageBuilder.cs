@@ -39,7 +39,7 @@ public class StageBuilder : MonoBehaviour
 
         foreach (Transform obj in objects)
         {
-            if (obj.transform.parent == null && obj.name.Substring(0, 3) != "orn" &&
+            if (obj.transform.parent == null && !obj.name.ToUpper().StartsWith("ORN") &&
                 obj.tag == "Untagged")
             {
 
@@ -56,12 +56,12 @@ public class StageBuilder : MonoBehaviour
     private void RoundPosition(Transform myObj) 
     {
         int x = (int)myObj.position.x;
-        int y = (int)myObj.position.y;
-        int z = (int)myObj.position.z;
+        int y = Mathf.FloorToInt(myObj.position.y);
+        int z = Mathf.FloorToInt(myObj.position.z);
 
         int u = x % 10;
-        int v = y % 10;
-        int w = z % 10;        
+        int v = (y % 10 + 10) % 10;
+        int w = (z % 10 + 10) % 10;        
 
 
         if (u < 5)
@@ -97,15 +97,18 @@ public class StageBuilder : MonoBehaviour
     void CreateLines() 
     {
         Transform[] objects = Object.FindObjectsOfType<Transform>();
+        List<Transform> written = new List<Transform>();
 
        for (int j = 0; j < arrXpos.Count; j++ )
        {
            foreach (Transform obj in objects)
            {
-               if (obj.position.x == arrXpos[j] &&
+               if (obj.position.x == arrXpos[j] && !written.Contains(obj) &&
+                       !obj.name.ToUpper().StartsWith("ORN") &&
                        obj.tag == "Untagged" &&
                        obj.transform.parent == null)
                {
+                   written.Add(obj);
                    this.RoundPosition(obj);
                    string theName = obj.name + ";" + obj.transform.position.x + ";" + obj.transform.position.z + ";" + obj.transform.position.y;
                    arrMap.Add(theName);
@@ -124,7 +127,7 @@ public class StageBuilder : MonoBehaviour
         for (int i = 0; i < childAmount; i++)
         {
             Transform child = myObj.GetChild(i);
-            if (child.name.Substring(0, 4).ToUpper() == "COLL")
+            if (child.name.ToUpper().StartsWith("COLL"))
             {
                 listChildCollider.Add(child);
             }
@@ -144,12 +147,12 @@ public class StageBuilder : MonoBehaviour
             Transform closestObj = null;
             Transform finalObjCollider = null;
             
-            if (obj.name.Substring(0, 3).ToUpper() == "ORN")
+            if (obj.name.ToUpper().StartsWith("ORN"))
             { 
                 foreach (Transform obj2 in objects)
                 {
                     if (obj2.parent == null && 
-                        obj2.name.Substring(0,3).ToUpper() != "ORN") 
+                        !obj2.name.ToUpper().StartsWith("ORN")) 
                     {          
                         if (obj2.position.x >= 0 &&
                             obj2.tag == "Untagged")
@@ -169,7 +172,7 @@ public class StageBuilder : MonoBehaviour
                     }
                 }
 
-                List<Transform> lstChild = this.GrabChildren(closestObj);
+                List<Transform> lstChild = closestObj != null ? this.GrabChildren(closestObj) : null;
 
                 if (lstChild != null && lstChild.Count > 0) 
                 {

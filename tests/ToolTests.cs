@@ -59,15 +59,24 @@ public class ToolTests : EngineTest
     [Fact]
     public void StageBuilderWritesTilesInXOrderThenOrnaments()
     {
+        void Place(string name, float x, float y, float z) => new GameObject(name).transform.position = new Vector3(x, y, z);
         string map = Path.Combine(PrefsDir, "map.txt");
-        Host.Start("StageBuilder");
+        Engine.LoadScene("StageBuilder");
+        // A child and a root with short names, a tile behind the track on the ten the hole snaps to,
+        // a filler under the bridge (the same x) and a cloud over the new tile.
+        new GameObject("FX").transform.SetParent(GameObject.Find("TILE_Straight_A").transform, false);
+        Place("UI", -10f, 0f, 0f);
+        Place("TILE_Straight_A", 10f, 0f, -5.5f);
+        Place("FILLER", 21f, -7f, 0f);
+        Place("ORN_Cloud_A", 10f, 20f, 0f);
         Host.Execute("type 0 " + map);
         Host.Execute("press Create");
         Run(0.05f);
         Assert.Equal(new[]
         {
-            "TILE_Straight_A;0;0;0", "TILE_Hole_A;10;0;0", "TILE_Bridge_A;20;0;0", "STATION_FINISH;30;0;10",
-            "", "", "", "ORN_Tree_A;TILE_Straight_A;COLL_0"
+            "TILE_Straight_A;0;0;0", "TILE_Hole_A;10;0;0", "TILE_Straight_A;10;-10;0", "TILE_Bridge_A;20;0;0",
+            "FILLER;20;0;-10", "STATION_FINISH;30;0;10",
+            "", "", "", "ORN_Tree_A;TILE_Straight_A;COLL_0", "ORN_Cloud_A;TILE_Hole_A;COLL_1"
         }, File.ReadAllLines(map));
     }
 
