@@ -28,11 +28,11 @@ public class ObjectCatcher : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
 	{
-		// GUI.Button is true only in the frame of the click, so this prints once per press.
+		// OnGUI sets the flag on a click and it is cleared once printed, so this prints once per press.
 		if(button)
 		{
 			print(objName + "  Apertou o botão");
-			
+			button = false;
 		}
 	
 	}
@@ -41,7 +41,7 @@ public class ObjectCatcher : MonoBehaviour
 	{
 		objName = GUI.TextArea(txtObjectName,objName);		
 		
-		button = GUI.Button(btnCatch,"Catch Code");
+		button |= GUI.Button(btnCatch,"Catch Code");
 		
 	}
 	
