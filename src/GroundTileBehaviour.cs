@@ -29,19 +29,16 @@ public class GroundTileBehaviour{
 		}
 	}
 	/// <summary>
-	/// Only children of an "Untagged" tile are scanned. The last child is never examined because
-	/// the loop stops at childCount - 1.
+	/// Only children of an "Untagged" tile are scanned.
 	/// </summary>
 	protected void GetPoints(){
 		List<Transform> list = new List<Transform>(0);
 		
-		for(int i = 0; i < gameObject.transform.childCount - 1; i ++){
+		for(int i = 0; i < gameObject.transform.childCount; i ++){
 			if(gameObject.tag == "Untagged"){
-					// Substring(0,4) throws on any child whose name is shorter than four
-					// characters.
-					if(gameObject.transform.GetChild(i).name.Substring(0,4) == "COLL" )
+					if(gameObject.transform.GetChild(i).name.StartsWith("COLL") )
 						list.Add(gameObject.transform.GetChild (i));
-				if(gameObject.transform.GetChild(i).name.Substring(0,4) == "MESH" )
+				if(gameObject.transform.GetChild(i).name.StartsWith("MESH") )
 					this.mesh = gameObject.transform.GetChild(i).GetComponent<MeshFilter>().mesh;
 
 			}

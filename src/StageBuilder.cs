@@ -124,7 +124,7 @@ public class StageBuilder : MonoBehaviour
         for (int i = 0; i < childAmount; i++)
         {
             Transform child = myObj.GetChild(i);
-            if (child.name.Substring(0, 4).ToUpper() == "COLL")
+            if (child.name.ToUpper().StartsWith("COLL"))
             {
                 listChildCollider.Add(child);
             }

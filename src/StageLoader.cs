@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 
 /// <summary>
 /// This is the map generator script.
@@ -271,9 +272,9 @@ public class StageLoader {
 		name = parts[0].Substring(0, parts[0].Length - 2);
 
 		//coordinates
-		float x = float.Parse(parts[1]);
-		float y = float.Parse(parts[2]);
-		float z = float.Parse(parts[3]);
+		float x = float.Parse(parts[1], CultureInfo.InvariantCulture);
+		float y = float.Parse(parts[2], CultureInfo.InvariantCulture);
+		float z = float.Parse(parts[3], CultureInfo.InvariantCulture);
 
 		//If the ornaments will be related to the tiles that are not instantiated yet
 		//return and wait for other steps
@@ -321,9 +322,9 @@ public class StageLoader {
 		}
 
 		//Coordinates
-		float x = float.Parse(parts[1]);
-		float y = float.Parse(parts[2]);
-		float z = float.Parse(parts[3]);
+		float x = float.Parse(parts[1], CultureInfo.InvariantCulture);
+		float y = float.Parse(parts[2], CultureInfo.InvariantCulture);
+		float z = float.Parse(parts[3], CultureInfo.InvariantCulture);
 
 		// The first four characters pick the branch, so every tile name needs at least four
 		// characters.
@@ -399,9 +400,9 @@ public class StageLoader {
 
 		if(parts[0].Contains("COIN")) {
 			go = MonoBehaviour.Instantiate(collItems["prf_Coin_A"]) as GameObject;
-			float x = float.Parse(parts[1]);
-			float y = float.Parse(parts[2]);
-			float z = float.Parse(parts[3]);
+			float x = float.Parse(parts[1], CultureInfo.InvariantCulture);
+			float y = float.Parse(parts[2], CultureInfo.InvariantCulture);
+			float z = float.Parse(parts[3], CultureInfo.InvariantCulture);
 			go.transform.position = new Vector3(x, y, z);
 		}
 		else {
@@ -422,9 +423,9 @@ public class StageLoader {
 			if(p1 == "prf_mailbag") p1 = "prf_MailBag";
 
 			go = MonoBehaviour.Instantiate(collItems[p1]) as GameObject;
-			float x = float.Parse(parts[1]);
-			float y = float.Parse(parts[2]);
-			float z = float.Parse(parts[3]);
+			float x = float.Parse(parts[1], CultureInfo.InvariantCulture);
+			float y = float.Parse(parts[2], CultureInfo.InvariantCulture);
+			float z = float.Parse(parts[3], CultureInfo.InvariantCulture);
 			go.transform.position = new Vector3(x, y, z);
 		}
 		return go;
@@ -521,7 +522,7 @@ public class StageLoader {
 		int iterConstructStr = 0;
 
 		//Instantiate tiles while is not complete or end of the list
-		while(cursorTiles < lstTiles.Count - 1 && iterConstructStr < mapPieceSize) {
+		while(cursorTiles < lstTiles.Count && iterConstructStr < mapPieceSize) {
 			//Load tiles
 			string[] rail = lstTiles[cursorTiles].Split(';');
 			if(rail[0].Substring(0,4) == "TILE") {
@@ -539,10 +540,10 @@ public class StageLoader {
 				string[] nextRail = lstTiles[cursorTiles + 1].Split(';');
 				bool forceExecute = true;
 				//Load ornaments according to the next tile position
-				if(lstOrnaments.Count > 0 && cursorOrnaments < (lstOrnaments.Count - 1)) {
+				if(lstOrnaments.Count > 0 && cursorOrnaments < lstOrnaments.Count) {
 					while(forceExecute) {
 						string[] parts = lstOrnaments[cursorOrnaments].Split(';');
-						GameObject go = LoadOrnament(parts, float.Parse(nextRail[1]));
+						GameObject go = LoadOrnament(parts, float.Parse(nextRail[1], CultureInfo.InvariantCulture));
 						if(go != null) {
 							sublstOrnaments[sublstOrnaments.Count - 1].Add(go);
 							forceExecute = cursorOrnaments < (lstOrnaments.Count - 1);
@@ -603,7 +604,7 @@ public class StageLoader {
 			for(int i = 0; i < ((GameObject)kvp.Value).transform.childCount; i++) {
 				// Only the last child whose name starts with "MESH" is used; r keeps its value
 				// into the next prefab if that prefab has no such child.
-				if(((GameObject)kvp.Value).transform.GetChild(i).name.Substring(0,4) == "MESH") {
+				if(((GameObject)kvp.Value).transform.GetChild(i).name.StartsWith("MESH")) {
 					r = ((GameObject)kvp.Value).transform.GetChild(i).GetComponent<Renderer>();
 				}
 			}

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -315,9 +316,11 @@ public class GamePlayTests : EngineTest
         string map = Path.Combine(PrefsDir, "map.txt");
         File.WriteAllLines(map, new[] { "header", "TILE_Straight_A;1010;0;5", "ORN_Cloud_A_nm;1010;20;5", "TILE_Hole_A;1020;0;5",
             "OBST_Cow_A;1020;0;5", "OBST_Stone_A;1025;0;5", "OBST_DYNA_RollingStone_A_4;1030;30;5", "BRIDGE_X;1030;0;5", "x",
-            "STATION_B;1040;0;5", "COIN_A;1011;1;5", "ITEM_Star_A;1012;1;5", "ITEM_Star_A;1013;1;5", "ITEM_mailbag_A;1014;1;5",
+            "STATION_B;1040;0;5", "COIN_A;1011.5;1;5", "ITEM_Star_A;1012;1;5", "ITEM_Star_A;1013;1;5", "ITEM_mailbag_A;1014;1;5",
             "ITEM_CharcoalPile_A;1015;1;5", "TILE_Straight_A;1050;0;5", "ORN_Tree_A_nm;1050;0;5" });
         var loader = new StageLoader(10, "country", abm);
+        // The map's decimal point reads the same where the device writes a decimal comma.
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("fr-FR");
         loader.LoadExternal(map);
         loader.CreateFinishTrigger = true;
         loader.Construct(s => { });
@@ -325,11 +328,12 @@ public class GamePlayTests : EngineTest
 
         Assert.Equal(2, loader.TotalStars);
         Assert.Equal(new[] { "OBST_DYNA_RollingStone_A_4;1030;30;5" }, loader.ListRollingStones);
-        Assert.Equal(4f, loader.TimeByTile);
+        Assert.Equal(5f, loader.TimeByTile);
         var built = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.position.x >= 1000)
             .OrderBy(t => t.position.x).ThenBy(t => t.name).Select(t => t.name + ":" + t.Cast<Transform>().FirstOrDefault(c => c.name.StartsWith("MESH"))?.name);
         Assert.Equal(new[] { "ORN_Cloud_A_nm:", "TILE_Straight_A:MESH_rails_t2", "prf_Coin_A(Clone):", "prf_Star(Clone):", "prf_Star(Clone):",
-            "prf_MailBag(Clone):", "prf_CharcoalPile(Clone):", "OBST_Cow_A:", "TILE_Hole_A:MESH_rails_hl", "BRIDGE_X:MESH_bridge", "STATION_B:MESH_station_roof" }, built);
+            "prf_MailBag(Clone):", "prf_CharcoalPile(Clone):", "OBST_Cow_A:", "TILE_Hole_A:MESH_rails_hl", "BRIDGE_X:MESH_bridge", "STATION_B:MESH_station_roof",
+            "ORN_Tree_A_nm:", "TILE_Straight_A:MESH_rails_t2" }, built);
         Assert.NotNull(GameObject.Find("STATION_B/endStg_STATION_B"));
     }
 
@@ -351,5 +355,17 @@ public class GamePlayTests : EngineTest
         Assert.InRange(bottom.distance, 14.70f, 14.72f);
         Assert.True(Physics.Raycast(new Ray(new Vector3(12, 5, 5), Vector3.down), out RaycastHit rail, 50));
         Assert.InRange(rail.distance, 4.70f, 4.72f);
+
+        // Children in any order: a point or the mesh last, and a name shorter than four characters.
+        foreach (int last in new[] { 1, 2 })
+        {
+            GameObject tile = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("3DModels/Tiles/Straight"));
+            tile.transform.GetChild(3).name = "x";
+            tile.transform.GetChild(last).SetAsLastSibling();
+            var ground = new GroundTileBehaviour();
+            ground.CreateColliders(tile);
+            Assert.Single(tile.GetComponentsInChildren<BoxCollider>(), c => c.isTrigger);
+            Assert.Equal(1f, ground.Size);
+        }
     }
 }
