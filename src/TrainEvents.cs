@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 public class TrainEvents : MonoBehaviour
 {
@@ -31,10 +32,10 @@ public class TrainEvents : MonoBehaviour
 		train_t = train.transform;
 		trb = train.GetComponent<Rigidbody> ();
 
-		p1 = Instantiate (Resources.Load ("Prefabs/p1")) as GameObject;
-		p10 = Instantiate (Resources.Load ("Prefabs/p10")) as GameObject;
-		p50 = Instantiate (Resources.Load ("Prefabs/p50")) as GameObject;
-		m100 = Instantiate (Resources.Load ("Prefabs/m100")) as GameObject;
+		p1 = Resources.Load ("Prefabs/p1") as GameObject;
+		p10 = Resources.Load ("Prefabs/p10") as GameObject;
+		p50 = Resources.Load ("Prefabs/p50") as GameObject;
+		m100 = Resources.Load ("Prefabs/m100") as GameObject;
 
 		audioholder = GameObject.FindGameObjectWithTag ("AudioHolder").GetComponent<AudioHolder> ();
 	}
@@ -122,15 +123,15 @@ public class TrainEvents : MonoBehaviour
 			string[] foundItem = null;
 			foreach (string s in gameplayscript.StgLdr.ListRollingStones) {
 				// If several entries match, the last one wins.
-				if (s.Contains ("OBST_DYNA_RollingStone_A" + "_" + goNum)) {
+				if (s.Contains ("OBST_DYNA_RollingStone_A" + "_" + goNum + ";")) {
 					foundItem = s.Split (';');
 				}
 			}
 			if (foundItem != null && foundItem.Length >= 4) {
 				Object obj = Resources.Load ("Prefabs/Obstacles/prf_RollingStone_A");
-				float x = (float.Parse (foundItem [1]));
-				float y = (float.Parse (foundItem [2]));
-				float z = (float.Parse (foundItem [3]));
+				float x = (float.Parse (foundItem [1], CultureInfo.InvariantCulture));
+				float y = (float.Parse (foundItem [2], CultureInfo.InvariantCulture));
+				float z = (float.Parse (foundItem [3], CultureInfo.InvariantCulture));
 				GameObject go = Instantiate (obj) as GameObject;
 				go.transform.position = new Vector3 (x, y, z);
 				go.name = "prf_Rolling_Stone_A_" + goNum;

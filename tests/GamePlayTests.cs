@@ -283,6 +283,7 @@ public class GamePlayTests : EngineTest
     [Fact]
     public void TheBalloonHalvesTheScoreAndTheStonePointDropsAStoneThatPushesTheTrain()
     {
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("fr-FR");
         Go("Stage_Desert_1", "desert");
         Host.Execute("down UpArrow");
         RunUntil(() => Seed.score == 51);
@@ -297,7 +298,14 @@ public class GamePlayTests : EngineTest
         Assert.InRange(train.velocity.z, 99f, 101f);
         Assert.True(train.velocity.y > 5);
 
-        stone.transform.position = GameObject.Find("OBST_RollingPoint_A_1").transform.position;
+        GameObject point = GameObject.Find("OBST_RollingPoint_A_1");
+        stone.transform.position = point.transform.position;
+        Run(0.05f);
+        Assert.Null(GameObject.Find("prf_Rolling_Stone_A_1"));
+
+        // Stone 10 is no stone of point 1.
+        Seed.StgLdr.ListRollingStones[0] = "OBST_DYNA_RollingStone_A_10;40;32.5;5";
+        point.transform.position = Car.position;
         Run(0.05f);
         Assert.Null(GameObject.Find("prf_Rolling_Stone_A_1"));
     }
