@@ -61,10 +61,8 @@ public class CowBehaviour : MonoBehaviour {
 
 		anim = gameObject.GetComponent<Animation> ();
 
-		// Steps are scaled by the start frame's deltaTime and reused each frame, so speed depends
-		// on the frame rate.
-		walk = new Vector3 (0f, 0f, -17f * Time.deltaTime);
-		fly = new Vector3 (0f, 6f * Time.deltaTime, 0f);
+		walk = new Vector3 (0f, 0f, -17f);
+		fly = new Vector3 (0f, 6f, 0f);
 
 		aName = "CowSleep";
 		duration = 2f;
@@ -188,9 +186,10 @@ public class CowBehaviour : MonoBehaviour {
 		if (Action == 4) {
 			// Walks 9 units past the starting z, then holds the finish clip.
 			if (gameObject.transform.position.z < startZ + 9f) {
-				gameObject.transform.Translate (walk);
+				gameObject.transform.Translate (walk * Time.deltaTime);
 			} else {
 				aName = "CowFinish"; 
+				anim.Play (aName);
 				finish = true;
 			}
 		}
@@ -205,7 +204,7 @@ public class CowBehaviour : MonoBehaviour {
 			}
 			// Alpha drops by 1/duration per second, fading out over about 2 seconds.
 			shad.IncreaseDecreaseAlpha (Time.deltaTime / duration * -1f);
-			gameObject.transform.Translate (fly);
+			gameObject.transform.Translate (fly * Time.deltaTime);
 		}
 	}
 

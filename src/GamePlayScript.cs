@@ -345,6 +345,8 @@ public class GamePlayScript : MonoBehaviour
         audioholder.OrganizeAudios(assetBundleManager);
         SelectTrain();
         train_t = train.transform;
+        wagon1_t = train.GetComponent<CarKeeper>().wagon1.transform;
+        wagon2_t = train.GetComponent<CarKeeper>().wagon2.transform;
         // Game time runs at double speed. updateClock, FinishStage and the coroutines all assume
         // this factor.
         Time.timeScale = 2;
@@ -417,6 +419,7 @@ public class GamePlayScript : MonoBehaviour
                 }
                 if (menuBack)
                 {
+                    menuBack = false;
                     goToMenu();
                 }
             }
@@ -578,13 +581,11 @@ public class GamePlayScript : MonoBehaviour
         endOfLevel = true;
         endTime = Time.time;
 
-        // Unlocks the next level and awards star 1 only when a next level exists. On the last
-        // level, star 1 isn't set here.
         if (appHlData.actualLevelIndex < appHlData.levelContent.Count - 1)
         {
             appHlData.levelContent[appHlData.actualLevelIndex + 1].locked = false;
-            appHlData.levelContent[appHlData.actualLevelIndex].star1 = true;
         }
+        appHlData.levelContent[appHlData.actualLevelIndex].star1 = true;
         if (stars == stgld.TotalStars)
         {
             appHlData.levelContent[appHlData.actualLevelIndex].star2 = true;
@@ -608,9 +609,8 @@ public class GamePlayScript : MonoBehaviour
 
     private void GoToLevel()
     {
-        // Reads actualLevelIndex + 1 without checking the bounds, so it depends on the entry after
-        // the current level existing in levelContent.
-        if (!appHlData.levelContent[appHlData.actualLevelIndex + 1].locked)
+        // After the last level, or before a locked one, the game goes back to the menu.
+        if (appHlData.actualLevelIndex < appHlData.levelContent.Count - 1 && !appHlData.levelContent[appHlData.actualLevelIndex + 1].locked)
         {
             appHlData.SelectedLevelMap = appHlData.levelContent[appHlData.actualLevelIndex + 1].mapText;
             appHlData.SelectedMapSkin = appHlData.levelContent[appHlData.actualLevelIndex + 1].identityWord;
@@ -621,6 +621,10 @@ public class GamePlayScript : MonoBehaviour
             DontDestroyOnLoad(appHlData);
             GameObject.Find("GameInfo").GetComponent<LoadingScreen>().IsLoading = true;
             SceneManager.LoadSceneAsync("GamePlay");
+        }
+        else
+        {
+            goToMenu();
         }
     }
 

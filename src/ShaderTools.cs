@@ -37,7 +37,7 @@ public class ShaderTools {
 
         this.Alpha = 1.0f;
 
-        transparentShader = sk.GetComponent<Renderer>().material.shader;
+        transparentShader = Shader.Find("Transparent/Diffuse");
 
 
         originalShaderApplied = true;
@@ -54,6 +54,7 @@ public class ShaderTools {
             c.b = 1.0f;
 
             sk.GetComponent<Renderer>().material.color = c;
+            color = c;
         }
 
         if (childObj.Length > 0)

@@ -81,6 +81,7 @@ public class GamePlayTests : EngineTest
         Assert.Contains("restart image=btn_restart alpha=1 at (520, 240)", Host.Show());
         Assert.Contains("Horn image=btn_horn alpha=1 at (400, -280)", Host.Show());
 
+        Seed.wagonEnabled = true;
         Host.Execute("down UpArrow");
         Run(1);
         Assert.InRange(Car.position.x, 35f, 45f);
@@ -88,6 +89,10 @@ public class GamePlayTests : EngineTest
         Assert.Equal("-0010", Hud(Clock).Substring(0, 5));
         Assert.InRange(Seed.coal, 95.9f, 96.1f);
         Assert.Equal("096", Hud("coal_2", "coal_1", "coal_0"));
+        Transform wagon = GameObject.Find("Wagon2").transform;
+        Assert.InRange(wagon.position.x, Car.position.x - 14.1f, Car.position.x - 13.9f);
+        Assert.InRange(wagon.position.y, 1.2f, 1.4f);
+        Assert.True(Vector3.Distance(Quaternion.Euler(-90, 90, -90) * Vector3.up, wagon.rotation * Vector3.up) < 0.05f);
     }
 
     [Fact]
@@ -112,6 +117,7 @@ public class GamePlayTests : EngineTest
         Run(0.5f);
         Assert.True(cows[0].transform.position.y > cowY + 1);
         Assert.All(cows[0].GetComponentsInChildren<MeshRenderer>(), r => Assert.True(r.enabled));
+        Assert.Equal("Transparent/Diffuse", cows[0].GetComponentInChildren<SkinnedMeshRenderer>().material.shader.name);
 
         Assert.Equal(1, cows[1].Action);
         Host.Execute("down Space");
@@ -154,6 +160,15 @@ public class GamePlayTests : EngineTest
         Assert.Equal(1, data.actualLevelIndex);
         Assert.Equal("Stage_Country_2", data.SelectedLevelMap);
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "TILE_Straight_A" && t.position.x == 300);
+
+        // The last stage earns its first star too, and the game goes back to the menu.
+        data.actualLevelIndex = data.levelContent.Count - 1;
+        Go("Stage_Desert_3", "desert");
+        Host.Execute("down UpArrow");
+        RunUntil(() => Seed.endOfLevel);
+        Assert.True(data.levelContent[data.actualLevelIndex].star1);
+        Run(10.2f);
+        Assert.Equal("Settings", Scene);
     }
 
     [Fact]
