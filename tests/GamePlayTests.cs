@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -80,6 +81,7 @@ public class GamePlayTests : EngineTest
         Assert.Contains("restart image=btn_restart alpha=1 at (520, 240)", Host.Show());
         Assert.Contains("Horn image=btn_horn alpha=1 at (400, -280)", Host.Show());
 
+        Seed.wagonEnabled = true;
         Host.Execute("down UpArrow");
         Run(1);
         Assert.InRange(Car.position.x, 35f, 45f);
@@ -87,6 +89,10 @@ public class GamePlayTests : EngineTest
         Assert.Equal("-0010", Hud(Clock).Substring(0, 5));
         Assert.InRange(Seed.coal, 95.9f, 96.1f);
         Assert.Equal("096", Hud("coal_2", "coal_1", "coal_0"));
+        Transform wagon = GameObject.Find("Wagon2").transform;
+        Assert.InRange(wagon.position.x, Car.position.x - 14.1f, Car.position.x - 13.9f);
+        Assert.InRange(wagon.position.y, 1.2f, 1.4f);
+        Assert.True(Vector3.Distance(Quaternion.Euler(-90, 90, -90) * Vector3.up, wagon.rotation * Vector3.up) < 0.05f);
     }
 
     [Fact]
@@ -111,6 +117,7 @@ public class GamePlayTests : EngineTest
         Run(0.5f);
         Assert.True(cows[0].transform.position.y > cowY + 1);
         Assert.All(cows[0].GetComponentsInChildren<MeshRenderer>(), r => Assert.True(r.enabled));
+        Assert.Equal("Transparent/Diffuse", cows[0].GetComponentInChildren<SkinnedMeshRenderer>().material.shader.name);
 
         Assert.Equal(1, cows[1].Action);
         Host.Execute("down Space");
@@ -153,6 +160,15 @@ public class GamePlayTests : EngineTest
         Assert.Equal(1, data.actualLevelIndex);
         Assert.Equal("Stage_Country_2", data.SelectedLevelMap);
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "TILE_Straight_A" && t.position.x == 300);
+
+        // The last stage earns its first star too, and the game goes back to the menu.
+        data.actualLevelIndex = data.levelContent.Count - 1;
+        Go("Stage_Desert_3", "desert");
+        Host.Execute("down UpArrow");
+        RunUntil(() => Seed.endOfLevel);
+        Assert.True(data.levelContent[data.actualLevelIndex].star1);
+        Run(10.2f);
+        Assert.Equal("Settings", Scene);
     }
 
     [Fact]
@@ -282,6 +298,7 @@ public class GamePlayTests : EngineTest
     [Fact]
     public void TheBalloonHalvesTheScoreAndTheStonePointDropsAStoneThatPushesTheTrain()
     {
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("fr-FR");
         Go("Stage_Desert_1", "desert");
         Host.Execute("down UpArrow");
         RunUntil(() => Seed.score == 51);
@@ -296,7 +313,14 @@ public class GamePlayTests : EngineTest
         Assert.InRange(train.velocity.z, 99f, 101f);
         Assert.True(train.velocity.y > 5);
 
-        stone.transform.position = GameObject.Find("OBST_RollingPoint_A_1").transform.position;
+        GameObject point = GameObject.Find("OBST_RollingPoint_A_1");
+        stone.transform.position = point.transform.position;
+        Run(0.05f);
+        Assert.Null(GameObject.Find("prf_Rolling_Stone_A_1"));
+
+        // Stone 10 is no stone of point 1.
+        Seed.StgLdr.ListRollingStones[0] = "OBST_DYNA_RollingStone_A_10;40;32.5;5";
+        point.transform.position = Car.position;
         Run(0.05f);
         Assert.Null(GameObject.Find("prf_Rolling_Stone_A_1"));
     }
@@ -315,9 +339,11 @@ public class GamePlayTests : EngineTest
         string map = Path.Combine(PrefsDir, "map.txt");
         File.WriteAllLines(map, new[] { "header", "TILE_Straight_A;1010;0;5", "ORN_Cloud_A_nm;1010;20;5", "TILE_Hole_A;1020;0;5",
             "OBST_Cow_A;1020;0;5", "OBST_Stone_A;1025;0;5", "OBST_DYNA_RollingStone_A_4;1030;30;5", "BRIDGE_X;1030;0;5", "x",
-            "STATION_B;1040;0;5", "COIN_A;1011;1;5", "ITEM_Star_A;1012;1;5", "ITEM_Star_A;1013;1;5", "ITEM_mailbag_A;1014;1;5",
+            "STATION_B;1040;0;5", "COIN_A;1011.5;1;5", "ITEM_Star_A;1012;1;5", "ITEM_Star_A;1013;1;5", "ITEM_mailbag_A;1014;1;5",
             "ITEM_CharcoalPile_A;1015;1;5", "TILE_Straight_A;1050;0;5", "ORN_Tree_A_nm;1050;0;5" });
         var loader = new StageLoader(10, "country", abm);
+        // The map's decimal point reads the same where the device writes a decimal comma.
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("fr-FR");
         loader.LoadExternal(map);
         loader.CreateFinishTrigger = true;
         loader.Construct(s => { });
@@ -325,11 +351,12 @@ public class GamePlayTests : EngineTest
 
         Assert.Equal(2, loader.TotalStars);
         Assert.Equal(new[] { "OBST_DYNA_RollingStone_A_4;1030;30;5" }, loader.ListRollingStones);
-        Assert.Equal(4f, loader.TimeByTile);
+        Assert.Equal(5f, loader.TimeByTile);
         var built = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.position.x >= 1000)
             .OrderBy(t => t.position.x).ThenBy(t => t.name).Select(t => t.name + ":" + t.Cast<Transform>().FirstOrDefault(c => c.name.StartsWith("MESH"))?.name);
         Assert.Equal(new[] { "ORN_Cloud_A_nm:", "TILE_Straight_A:MESH_rails_t2", "prf_Coin_A(Clone):", "prf_Star(Clone):", "prf_Star(Clone):",
-            "prf_MailBag(Clone):", "prf_CharcoalPile(Clone):", "OBST_Cow_A:", "TILE_Hole_A:MESH_rails_hl", "BRIDGE_X:MESH_bridge", "STATION_B:MESH_station_roof" }, built);
+            "prf_MailBag(Clone):", "prf_CharcoalPile(Clone):", "OBST_Cow_A:", "TILE_Hole_A:MESH_rails_hl", "BRIDGE_X:MESH_bridge", "STATION_B:MESH_station_roof",
+            "ORN_Tree_A_nm:", "TILE_Straight_A:MESH_rails_t2" }, built);
         Assert.NotNull(GameObject.Find("STATION_B/endStg_STATION_B"));
     }
 
@@ -351,5 +378,17 @@ public class GamePlayTests : EngineTest
         Assert.InRange(bottom.distance, 14.70f, 14.72f);
         Assert.True(Physics.Raycast(new Ray(new Vector3(12, 5, 5), Vector3.down), out RaycastHit rail, 50));
         Assert.InRange(rail.distance, 4.70f, 4.72f);
+
+        // Children in any order: a point or the mesh last, and a name shorter than four characters.
+        foreach (int last in new[] { 1, 2 })
+        {
+            GameObject tile = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("3DModels/Tiles/Straight"));
+            tile.transform.GetChild(3).name = "x";
+            tile.transform.GetChild(last).SetAsLastSibling();
+            var ground = new GroundTileBehaviour();
+            ground.CreateColliders(tile);
+            Assert.Single(tile.GetComponentsInChildren<BoxCollider>(), c => c.isTrigger);
+            Assert.Equal(1f, ground.Size);
+        }
     }
 }
