@@ -39,7 +39,7 @@ public class DebugStageLoader : MonoBehaviour {
 		me.LoadAllFromBundle ();
 		// Indexing 0 requires at least one prefab named with "prf_" in the loaded bundles.
 		abObjects = me.LoadByType<GameObject>("prf_");
-		GameObject g = (GameObject)Instantiate(abObjects[0]);
+		GameObject g = Instantiate(abObjects[0]);
 		g.transform.position = new Vector3 (0f, 1f, 60f);
 
 		me.Load ("skin/ice");

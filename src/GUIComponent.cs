@@ -109,14 +109,14 @@ public class GUIComponent
 		
 		// For a 1920-pixel screen and a 480-pixel mask, stepW is 4, so mask x = 10 maps to 40
 		// screen pixels.
-		float stepW = (float)Screen.width / (float)largue;
-		float stepH = (float)Screen.height / (float)height;
+		float stepW = (float)Screen.width / largue;
+		float stepH = (float)Screen.height / height;
 
-		float realX = (float)(x * (stepW));
-		float realY = (float)(((float)heigh + (float)y) * (stepH));
-		float realW = (float)(width * (stepW));
+		float realX = x * stepW;
+		float realY = (heigh + y) * stepH;
+		float realW = width * stepW;
 		// Abs is used because heigh can be negative once both y values are flipped.
-		float realH = Mathf.Abs(heigh * (stepH));
+		float realH = Mathf.Abs(heigh * stepH);
 
 		
 		rect = new Rect(realX, realY, realW, realH);

@@ -222,8 +222,8 @@ public class Options : MonoBehaviour {
 		
 		guiAssets = Resources.LoadAll("Prefabs/SettingsScreens");
 		for (int i=0; i<guiAssets.Length; ++i){
-			Object obj = guiAssets[i] as GameObject;
-			string name = (obj as GameObject).name;
+			GameObject obj = guiAssets[i] as GameObject;
+			string name = obj.name;
 			// Add() throws if two prefabs in the folder share a name.
 			guiAssetsIndex.Add(name, i);
 		}

@@ -165,7 +165,7 @@ public abstract class OptionsAbstract  {
 		
 		// The scale is relative to a 1280 px reference width. A 1920-wide screen gives 1.5, so a
 		// 100x40 item becomes 150x60.
-		float factor = (float)((float)Screen.width / (float)1280);
+		float factor = (float)Screen.width / 1280;
 
 			RectTransform rect = obj.GetComponent<RectTransform>();
 			rect.sizeDelta = rect.sizeDelta * factor;

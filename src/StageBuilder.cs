@@ -91,7 +91,7 @@ public class StageBuilder : MonoBehaviour
             z += (10 - w);
         }
 
-        myObj.position = new Vector3((float)x, (float)y, (float)z);
+        myObj.position = new Vector3(x, y, z);
     }
 
     void CreateLines() 

@@ -188,7 +188,7 @@ public class StageLoader {
 		// MaxTop and MaxBotton start at 0, so only tiles above or below y = 0 extend the wall.
 		if(tilePos.y > MaxTop) {
 			for(int i = start; i < end; i++) {
-				GameObject go = (GameObject)MonoBehaviour.Instantiate(topWallpapers[i]);
+				GameObject go = MonoBehaviour.Instantiate(topWallpapers[i]);
 				go.transform.position = new Vector3(tilePos.x, tilePos.y - height, tilePos.z);
 				topWallpapers.Add(go);
 				MaxTop = tilePos.y;
@@ -196,7 +196,7 @@ public class StageLoader {
 		}
 		if(tilePos.y < MaxBotton) {
 			for(int i = start2; i < end2; i++) {
-				GameObject go = (GameObject)MonoBehaviour.Instantiate(bottonWallpapers[i]);
+				GameObject go = MonoBehaviour.Instantiate(bottonWallpapers[i]);
 				go.transform.position = new Vector3(tilePos.x, tilePos.y + height, tilePos.z);
 				bottonWallpapers.Add(go);
 				MaxBotton = tilePos.y;
@@ -287,7 +287,7 @@ public class StageLoader {
 		}
 
 		if(!string.IsNullOrEmpty(name)) {
-			GameObject p = (GameObject)MonoBehaviour.Instantiate(collOrnaments[cleanName]);
+			GameObject p = MonoBehaviour.Instantiate(collOrnaments[cleanName]);
 			p.transform.position = new Vector3(x,y,z);
 			p.transform.rotation = new Quaternion(0,0,0,0);
 			if(name.StartsWith("ORN_Cloud_"))

@@ -57,7 +57,7 @@ public class TrainEvents : MonoBehaviour
 		float gameObjectLifeSpan = 1.25f;
 		GameObject effectGameObject = null;
 
-		switch (((GameObject)collider.gameObject).tag) {
+		switch (collider.gameObject.tag) {
 		case "Ground":
 			break;
 
@@ -118,7 +118,7 @@ public class TrainEvents : MonoBehaviour
 		case "RollingStonePoint":
 			// The trigger name ends with the number that links it to a rolling stone entry in the
 			// map, e.g. "…_3".
-			string[] goName = ((GameObject)collider.gameObject).name.Split ('_');
+			string[] goName = collider.gameObject.name.Split ('_');
 			string goNum = goName [goName.Length - 1];
 			string[] foundItem = null;
 			foreach (string s in gameplayscript.StgLdr.ListRollingStones) {
@@ -164,7 +164,7 @@ public class TrainEvents : MonoBehaviour
 			GameObject.Destroy (collider.gameObject);
 
 			if (effectGameObject != null) {
-				GameObject go = (GameObject)GameObject.Instantiate (effectGameObject);
+				GameObject go = GameObject.Instantiate (effectGameObject);
 				go.transform.position = new Vector3 (c_x, c_y, c_z);
 				GameObject.Destroy (go, gameObjectLifeSpan);
 			}
@@ -172,7 +172,7 @@ public class TrainEvents : MonoBehaviour
 
 		// Checked after the switch; the push sends the train back and slightly up relative to its
 		// own axes.
-		if (((GameObject)collider.gameObject).tag == "Stone") {
+		if (collider.gameObject.tag == "Stone") {
 			trb.AddRelativeForce (stoneForce * new Vector3 (-200, 25, 0));
 		}
 	}

@@ -36,22 +36,22 @@ public class TrainSelectScreen : OptionsAbstract
 		
 		// Slots 3 to 5 always get these three thumbnails no matter what trainContent holds, so
 		// their order has to match trainContent 0 to 2.
-		this.ChangeSubImage(((GameObject)this.activeItems[3]).name+"/Thumbnail","Images/thumbs/thumb_MadBaron");
-		this.ChangeSubImage(((GameObject)this.activeItems[4]).name+"/Thumbnail","Images/thumbs/thumb_Baroness");
-		this.ChangeSubImage(((GameObject)this.activeItems[5]).name+"/Thumbnail","Images/thumbs/thumb_Hiroshi");
+		this.ChangeSubImage(this.activeItems[3].name+"/Thumbnail","Images/thumbs/thumb_MadBaron");
+		this.ChangeSubImage(this.activeItems[4].name+"/Thumbnail","Images/thumbs/thumb_Baroness");
+		this.ChangeSubImage(this.activeItems[5].name+"/Thumbnail","Images/thumbs/thumb_Hiroshi");
 		
-		this.ChangeText(((GameObject)this.activeItems[3]).name+"/Text",this.appholderdata.trainContent[0].descritiveName);
-		this.ChangeText(((GameObject)this.activeItems[4]).name+"/Text",this.appholderdata.trainContent[1].descritiveName);
-		this.ChangeText(((GameObject)this.activeItems[5]).name+"/Text",this.appholderdata.trainContent[2].descritiveName);
+		this.ChangeText(this.activeItems[3].name+"/Text",this.appholderdata.trainContent[0].descritiveName);
+		this.ChangeText(this.activeItems[4].name+"/Text",this.appholderdata.trainContent[1].descritiveName);
+		this.ChangeText(this.activeItems[5].name+"/Text",this.appholderdata.trainContent[2].descritiveName);
 		
 		//Desligando os icones de shop
-		this.TakeVisible(((GameObject)this.activeItems[3]).name+"/icoShop",false);
-		this.TakeVisible(((GameObject)this.activeItems[4]).name+"/icoShop",false);
+		this.TakeVisible(this.activeItems[3].name+"/icoShop",false);
+		this.TakeVisible(this.activeItems[4].name+"/icoShop",false);
 		
 		//Desligando os icones de Selecionado
-		this.TakeVisible(((GameObject)this.activeItems[3]).name+"/icoChecked",false);
-		this.TakeVisible(((GameObject)this.activeItems[4]).name+"/icoChecked",false);
-		this.TakeVisible(((GameObject)this.activeItems[5]).name+"/icoChecked",false);
+		this.TakeVisible(this.activeItems[3].name+"/icoChecked",false);
+		this.TakeVisible(this.activeItems[4].name+"/icoChecked",false);
+		this.TakeVisible(this.activeItems[5].name+"/icoChecked",false);
 		
 		// Slot 5 gets no click listener, so only trains 0 and 1 can be selected from this screen.
 		Button btnMain = this.activeItems[0].GetComponent<Button>();
@@ -122,7 +122,7 @@ public class TrainSelectScreen : OptionsAbstract
 		{
 			this.appholderdata.trainContent[index].selected = true;
 			this.appholderdata.actualTrainIndex = index;
-			this.TakeVisible(((GameObject)this.activeItems[3+index]).name+"/icoChecked",true);
+			this.TakeVisible(this.activeItems[3+index].name+"/icoChecked",true);
 			this.appholderdata.SelectedTrain = this.appholderdata.trainContent[index].descritiveName;
 		}
 
