@@ -74,7 +74,6 @@ public class AudioHolder : MonoBehaviour {
 				as_aux.clip = lAudios [k];
 				as_aux.name = lAudios [k].name;
 				dicAudios.Add (as_aux.name, as_aux);
-				as_aux = null;
 			}
 		}
 	}

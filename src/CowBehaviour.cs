@@ -126,9 +126,7 @@ public class CowBehaviour : MonoBehaviour {
 		return null;
 	}
 	Transform SearchInChildren(string targetName, Transform origin) {
-		Transform result=null;
-		result = Search (targetName, origin);
-		return result;
+		return Search (targetName, origin);
 	}
 
 	void PlayAnimation(){

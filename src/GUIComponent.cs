@@ -25,26 +25,22 @@ public class GUIComponent
     /// </summary>
     public float RectX {
         set {
-            float newX = value;
-            rectArea = new Rect(newX, rectArea.y, rectArea.width, rectArea.height);
+            rectArea = new Rect(value, rectArea.y, rectArea.width, rectArea.height);
         }
     }
     public float RectY {
         set {
-            float newY = value;
-            rectArea = new Rect(rectArea.x, newY, rectArea.width, rectArea.height);
+            rectArea = new Rect(rectArea.x, value, rectArea.width, rectArea.height);
         }
     }
     public float RectW {
         set {
-            float newW = value;
-            rectArea = new Rect(rectArea.x, rectArea.y, newW, rectArea.height);
+            rectArea = new Rect(rectArea.x, rectArea.y, value, rectArea.height);
         }
     }
     public float RectH {
         set {
-            float newH = value;
-            rectArea = new Rect(rectArea.x, rectArea.y, rectArea.width, newH);
+            rectArea = new Rect(rectArea.x, rectArea.y, rectArea.width, value);
         }
     }
 

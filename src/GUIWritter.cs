@@ -189,11 +189,9 @@ public class GUIWritter {
             {
                 string key = GetKey(c).ToUpper();
 
-                MemTexture mtex = new MemTexture();
+                MemTexture mtex;
                 this.texChar.TryGetValue(key, out mtex);
-                // A fresh MemTexture never equals an existing reference, so only the null check
-                // has any effect and falls back to the lowercase key.
-                if (mtex == null || mtex == new MemTexture())
+                if (mtex == null)
                 {
                     string newName = key.ToLower();
                     this.texChar.TryGetValue(newName, out mtex);
@@ -211,7 +209,6 @@ public class GUIWritter {
         }
 
         //Create the texture with correct largue
-        this.texTotal = null;
         // The height is taken from glyph "0", so the font must contain it, and all glyphs are
         // assumed no taller than it.
         this.texTotal = new Texture2D(accLargue, this.texChar["0"].H);

@@ -69,7 +69,6 @@ public class GamePlayScript : MonoBehaviour
     public bool CanMove { get; set; }
 
     private CarController m_Car; // the car controller we want to use
-    private static Dictionary<string, int> s;
 
     public AudioHolder AudHolder { get { return audioholder; } }
 
@@ -101,8 +100,7 @@ public class GamePlayScript : MonoBehaviour
                 // FixedUpdate acts on menuBack.
                 StartCoroutine("EndGameOver");
                 Rigidbody rb = train.GetComponent<Rigidbody>();
-                RigidbodyConstraints rbc = RigidbodyConstraints.None;
-                rbc = RigidbodyConstraints.FreezePosition |
+                RigidbodyConstraints rbc = RigidbodyConstraints.FreezePosition |
                       RigidbodyConstraints.FreezeRotation;
                 rb.constraints = rbc;
             }
@@ -126,7 +124,6 @@ public class GamePlayScript : MonoBehaviour
     {
         string ret = null;
         List<AudioClip> lac = abm.LoadByType<AudioClip>(string.Empty);
-        List<string> exclude;
         List<string> excludeBGMNames = new List<string>
         {
             "Countdown1",
@@ -149,12 +146,11 @@ public class GamePlayScript : MonoBehaviour
             "coin",
             "moo"
         };
-        exclude = excludeBGMNames;
         if (lac != null && lac.Count > 0)
         {
             for (int i = 0; i < lac.Count; i++)
             {
-                if (!exclude.Contains(lac[i].name))
+                if (!excludeBGMNames.Contains(lac[i].name))
                 {
                     ret = lac[i].name;
                     break;

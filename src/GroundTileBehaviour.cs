@@ -43,9 +43,6 @@ public class GroundTileBehaviour{
 
 			}
 		}
-		// The array made here is replaced at once by ToArray, so only the second assignment
-		// matters.
-		this.points = new Transform[list.Count];
 		this.points = list.ToArray();
 	}
 

@@ -12,7 +12,6 @@ public class MainMenuScreen : OptionsAbstract
     public MainMenuScreen(ref Object[] guiAssets, ref Dictionary<string, int> guiNames, Canvas appCanvas, OptionsAbstract.LoadMethod loadmethod) : base(ref guiAssets, ref guiNames, appCanvas, loadmethod) {
     }
     public override void Load() {
-		string savedLevel = (new PlayerPrefsManager ().LoadLevel ());
         base.SetItemsOnScreen("Txt/gui" + appholderdata.languageName, "screen[@name='Main']/control | screen[@name='Main']/screenTitle");
 
 		int buttonLevelIndex = guiNames["prf_button_level_menu"];

@@ -115,7 +115,6 @@ public class Options : MonoBehaviour {
 
 	// find appholder. If none, create a new one. If already exists, don't create another. Used in all scenes.
 	void ProceedAppHolder(){
-		GameObject go = GameObject.FindGameObjectWithTag("GameController");
 		AppHolderData.TryGet();
 	}
 
@@ -281,7 +280,7 @@ public class Options : MonoBehaviour {
 		optionScreen.Loading = true;
 		// The returned operation is not awaited; the scene switches as soon as it finishes
 		// loading.
-		AsyncOperation asy = SceneManager.LoadSceneAsync("GamePlay");
+		SceneManager.LoadSceneAsync("GamePlay");
 		yield return new WaitForEndOfFrame();
 	}
 }

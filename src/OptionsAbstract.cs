@@ -40,7 +40,6 @@ public abstract class OptionsAbstract  {
 
 		// Player prefs are reloaded every time a screen object is built.
 		appholderdata = AppHolderData.TryGet();
-		string saveDir = PlayerPrefs.GetString ("levelContent");
 		appholderdata.LoadPlayerPrefs();
 
 		// Throws if "ScreenBackground" is missing or lacks an AudioHolder or AudioSource.
@@ -136,8 +135,6 @@ public abstract class OptionsAbstract  {
 				
 			XmlNodeList txt = obj.SelectNodes("text");
 			
-			XmlAttributeCollection atts = obj.Attributes;
-			 
 			// Both attributes are required; a missing one throws NullReferenceException.
 			gprop.prefabName = obj.Attributes["prefabName"].Value;
 			gprop.instanceName = obj.Attributes["name"].Value;

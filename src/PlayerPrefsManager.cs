@@ -130,9 +130,6 @@ public class PlayerPrefsManager
 				levelcontenttmp.star3 = bool.Parse(setLevelContentValues[7]);
 				
 				this.levelContent.Add(levelcontenttmp);
-				
-				levelcontenttmp = null;
-				
 			}
 		}
 		
@@ -265,9 +262,6 @@ public class PlayerPrefsManager
 		setLevelContent+=completedLevelContent;
 		
 		PlayerPrefs.SetString("levelContent",setLevelContent);
-		
-		string t = PlayerPrefs.GetString("levelContent");
-		
 	}
 	
 	/// <summary>

@@ -116,9 +116,6 @@ public class ShopScreen : OptionsAbstract
 		//associar na lista de botoes o nome do botao a variavel correspondente
 		int voltarChecksum = guiNames["prf_button_back"];
 
-		List<GameObject> go = activeItems;
-		List<GUIProps> lp = guiProps;
-
 		Button bttn = activeItems[0].GetComponent<Button>();
 		bttn.onClick.AddListener(() => { GoToScreen("Main"); } );
 

@@ -577,9 +577,7 @@ public class StageLoader {
 				GameObject.Destroy(sublstTiles[0][s1]);
 		}
 		// After the shift, slot 2 is null until Construct fills it again.
-		sublstTiles[0] = null;
 		sublstTiles[0] = sublstTiles[1];
-		sublstTiles[1] = null;
 		sublstTiles[1] = sublstTiles[2];
 		sublstTiles[2] = null;
 
@@ -587,9 +585,7 @@ public class StageLoader {
 			if(sublstOrnaments[0][s2] != null)
 				GameObject.Destroy(sublstOrnaments[0][s2]);
 		}
-		sublstOrnaments[0] = null;
 		sublstOrnaments[0] = sublstOrnaments[1];
-		sublstOrnaments[1] = null;
 		sublstOrnaments[1] = sublstOrnaments[2];
 		sublstOrnaments[2] = null;
 	}

@@ -147,8 +147,6 @@ public class StageSelectScreen : OptionsAbstract
 	/// </summary>
 	void ChangePage()
 	{
-		int lp = this.page;
-		
 		for(int i = 0 ; i < 3 ; i++)
 		{
 			//stageTitles		

@@ -11,8 +11,6 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class TrainSelectScreen : OptionsAbstract
 {
-	private static Dictionary<string, int> bn;
-	
 	/// <summary>
 	/// Initializes a new instance of the <see cref="TrainSelectScreen"/> class.
 	/// </summary>

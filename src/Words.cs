@@ -7,7 +7,6 @@ using System.Collections.Generic;
 public class Words
 {
 	private Dictionary<string,WordItem> items;
-	private static Dictionary<string, int> bn;
 	
 	public Words()
 	{
