@@ -28,23 +28,23 @@ public class DebugStageLoader : MonoBehaviour {
 		MapSkin = string.Empty;
 		AssetBundlePath = string.Empty;
 
-		AssetBundleManager me = new AssetBundleManager ();
-		me.Load ("items/coin_a");
-		me.LoadAllFromBundle ();
-		me.Load ("items/charcoal");
-		me.LoadAllFromBundle ();
-		me.Load ("items/mailbag");
-		me.LoadAllFromBundle ();
-		me.Load ("items/star_a");
-		me.LoadAllFromBundle ();
+		AssetBundleManager abm = new AssetBundleManager ();
+		abm.Load ("items/coin_a");
+		abm.LoadAllFromBundle ();
+		abm.Load ("items/charcoal");
+		abm.LoadAllFromBundle ();
+		abm.Load ("items/mailbag");
+		abm.LoadAllFromBundle ();
+		abm.Load ("items/star_a");
+		abm.LoadAllFromBundle ();
 		// Indexing 0 requires at least one prefab named with "prf_" in the loaded bundles.
-		abObjects = me.LoadByType<GameObject>("prf_");
+		abObjects = abm.LoadByType<GameObject>("prf_");
 		GameObject g = Instantiate(abObjects[0]);
 		g.transform.position = new Vector3 (0f, 1f, 60f);
 
-		me.Load ("skin/ice");
-		me.LoadAllFromBundle ();
-		List <Texture2D> textures = me.LoadByType<Texture2D>(string.Empty);
+		abm.Load ("skin/ice");
+		abm.LoadAllFromBundle ();
+		List <Texture2D> textures = abm.LoadByType<Texture2D>(string.Empty);
 	}
 		
 	void Update () {

@@ -115,9 +115,9 @@ public abstract class OptionsAbstract  {
 	/*** loads all objects from guiprops.xml */
 	protected List<GUIProps> LoadFromXML(XmlDocument xmlfile, string xpathexpr){
 		List<GUIProps> guiProps = new List<GUIProps>();
-		XmlNodeList title = xmlfile.DocumentElement.SelectNodes( xpathexpr );
+		XmlNodeList nodes = xmlfile.DocumentElement.SelectNodes( xpathexpr );
 		
-		foreach (XmlElement obj in title){
+		foreach (XmlElement obj in nodes){
 			GUIProps gprop = new GUIProps();
 
 			// The numbers in the XML use a dot, whatever the device's culture.
@@ -180,9 +180,9 @@ public abstract class OptionsAbstract  {
 			Toggle togg = obj.GetComponent<Toggle>();
 			if (togg!=null){
 				// A toggle must have a child at "Background/Checkmark", or this lookup throws.
-				RectTransform backg = GameObject.Find( obj.name + "/Background/Checkmark" ).GetComponent<RectTransform>();
-				backg.anchoredPosition = backg.anchoredPosition * factor;
-				backg.sizeDelta = backg.sizeDelta * factor;
+				RectTransform checkmark = GameObject.Find( obj.name + "/Background/Checkmark" ).GetComponent<RectTransform>();
+				checkmark.anchoredPosition = checkmark.anchoredPosition * factor;
+				checkmark.sizeDelta = checkmark.sizeDelta * factor;
 			}
 
 	}

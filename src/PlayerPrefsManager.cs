@@ -280,9 +280,9 @@ public class PlayerPrefsManager
 	/// </summary>
 	private void PrintResults(int op)
 	{
-		string lol = op == 0 ? "Loading" : "Saving";
+		string operation = op == 0 ? "Loading" : "Saving";
 		
-		MonoBehaviour.print(lol);
+		MonoBehaviour.print(operation);
 		
 		MonoBehaviour.print("SelectedLevelMap  "+PlayerPrefs.GetString("SelectedLevelMap"));
 		

@@ -28,8 +28,8 @@ public class SettingsScreen : OptionsAbstract {
 		base.SetItemsOnScreen( "Txt/gui"+appholderdata.languageName, "screen[@name='Settings']/control | screen[@name='Settings']/screenTitle | screen[@name='Settings']/optionTitle | screen[@name='Shared']/control");
 
 		int indexAssetsName = guiNames["prf_button_back"];
-		Button obj2 = activeItems[0].GetComponent<Button>();
-		obj2.onClick.AddListener(() => {this.GoToScreen("Main");});
+		Button btnBack = activeItems[0].GetComponent<Button>();
+		btnBack.onClick.AddListener(() => {this.GoToScreen("Main");});
 
 		Toggle togEnglish = activeItems[4].GetComponent<Toggle>();
 		togEnglish.group = togGroup;

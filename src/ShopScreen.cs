@@ -114,7 +114,7 @@ public class ShopScreen : OptionsAbstract
 		trainsPage = 0;
 
 		//associar na lista de botoes o nome do botao a variavel correspondente
-		int voltarChecksum = guiNames["prf_button_back"];
+		int back = guiNames["prf_button_back"];
 
 		Button bttn = activeItems[0].GetComponent<Button>();
 		bttn.onClick.AddListener(() => { GoToScreen("Main"); } );
@@ -137,17 +137,17 @@ public class ShopScreen : OptionsAbstract
 		GameObject grupoBotoes1 = activeItems[2];
 		this.ResizeHierarchy(grupoBotoes1);
 
-		Button bttnNext = activeItems[3].GetComponent<Button>();
-		bttnNext.onClick.AddListener(() => { ProceedPage(-1); } );
+		Button bttnPrevious = activeItems[3].GetComponent<Button>();
+		bttnPrevious.onClick.AddListener(() => { ProceedPage(-1); } );
 		originalPrevious = activeItems[3].GetComponent<RectTransform>().anchoredPosition;
 
-		Button bttnPrevious = activeItems[4].GetComponent<Button>();
-		bttnPrevious.onClick.AddListener(() => { ProceedPage(1); } );
+		Button bttnNext = activeItems[4].GetComponent<Button>();
+		bttnNext.onClick.AddListener(() => { ProceedPage(1); } );
 		originalNext = activeItems[4].GetComponent<RectTransform>().anchoredPosition;
 
 
-		Text textPrevious = GameObject.Find(guiProps[4].instanceName + "/Text").GetComponent<Text>();
-		Text textNext = GameObject.Find(guiProps[3].instanceName + "/Text").GetComponent<Text>();
+		Text textNext = GameObject.Find(guiProps[4].instanceName + "/Text").GetComponent<Text>();
+		Text textPrevious = GameObject.Find(guiProps[3].instanceName + "/Text").GetComponent<Text>();
 		textPrevious.text = string.Empty;
 		textNext.text = string.Empty;
 
@@ -469,23 +469,23 @@ public class ShopScreen : OptionsAbstract
 			itemThumb.texture = list[page].Thumb;
 		}
 		
-		float offsetX = 0.0f;
-		float offsetX2 = 0.0f;
+		float offsetNext = 0.0f;
+		float offsetPrevious = 0.0f;
 		if(!showNext)
 		{
-			offsetX = 2000.0f;
+			offsetNext = 2000.0f;
 		}
 		
 		RectTransform txteNEXT = activeItems[4].GetComponent<RectTransform>();
-		txteNEXT.anchoredPosition3D = new Vector3(originalNext.x, originalNext.y + offsetX, txteNEXT.anchoredPosition3D.z);
+		txteNEXT.anchoredPosition3D = new Vector3(originalNext.x, originalNext.y + offsetNext, txteNEXT.anchoredPosition3D.z);
 		
 		if(!showPrevious)
 		{
-			offsetX2 = 2000.0f;
+			offsetPrevious = 2000.0f;
 		}
 		
 		RectTransform txtePREV = activeItems[3].GetComponent<RectTransform>();
-		txtePREV.anchoredPosition3D = new Vector3(originalPrevious.x, originalPrevious.y + offsetX2, txtePREV.anchoredPosition3D.z);
+		txtePREV.anchoredPosition3D = new Vector3(originalPrevious.x, originalPrevious.y + offsetPrevious, txtePREV.anchoredPosition3D.z);
 	}
 
 

@@ -328,13 +328,13 @@ public class StageLoader {
 
 		// The first four characters pick the branch, so every tile name needs at least four
 		// characters.
-		string goName = name.Substring(0, 4);
+		string elemType = name.Substring(0, 4);
 		bool addFillTile = true;
 		GameObject p = null;
 
 		//Instantiate and translate
 		if(!string.IsNullOrEmpty(name) && !cleanName.Contains("Stone")) {
-			switch(goName) {
+			switch(elemType) {
 				//Instanitate items and obstacles
 				case "OBST":
 				cleanName = "prf_" + cleanName;
@@ -418,11 +418,11 @@ public class StageLoader {
 				cleanName = parteDividida[1];
 			}
 
-			string p1 = "prf_"+cleanName;
+			string prefabName = "prf_"+cleanName;
 			//Fix the mailbag figure bug
-			if(p1 == "prf_mailbag") p1 = "prf_MailBag";
+			if(prefabName == "prf_mailbag") prefabName = "prf_MailBag";
 
-			go = MonoBehaviour.Instantiate(collItems[p1]) as GameObject;
+			go = MonoBehaviour.Instantiate(collItems[prefabName]) as GameObject;
 			float x = float.Parse(parts[1], CultureInfo.InvariantCulture);
 			float y = float.Parse(parts[2], CultureInfo.InvariantCulture);
 			float z = float.Parse(parts[3], CultureInfo.InvariantCulture);
@@ -628,26 +628,26 @@ public class StageLoader {
 	//Code related to replace the materials for each skin on the background wallpapers
 	private void ChangeBgTexture() {
 		Renderer r = null;
-		Material mats;
+		Material mat;
 		//Get all objects, and separate the paper in two parts, the top and the botton of the wall
-		GameObject phases = GameObject.Find("RoomWall");
-		for(int i = 0; i < phases.transform.childCount; i++) {
-			Transform tr = phases.transform.GetChild(i);
+		GameObject roomWall = GameObject.Find("RoomWall");
+		for(int i = 0; i < roomWall.transform.childCount; i++) {
+			Transform tr = roomWall.transform.GetChild(i);
 			r = tr.GetComponent<Renderer>();
 			//Rip the number out of the string
 			string nm = tr.name.Substring(0, tr.name.Length - 1);
 
 			//Get the material and change
-			mats = r.materials[0];
+			mat = r.materials[0];
 			switch(nm) {
 				case "RoomWallpaper":
-				mats.SetTexture("_MainTex", collTextures[wall]);
+				mat.SetTexture("_MainTex", collTextures[wall]);
 				break;
 				case "RoomWallpaperTop":
-				mats.SetTexture("_MainTex", collTextures[wallTop]);
+				mat.SetTexture("_MainTex", collTextures[wallTop]);
 				break;
 				case "RoomWallpaperBottom":
-				mats.SetTexture("_MainTex", collTextures[wallBottom]);
+				mat.SetTexture("_MainTex", collTextures[wallBottom]);
 				break;
 			}
 		}
