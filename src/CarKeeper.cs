@@ -294,7 +294,7 @@ public class CarKeeper : MonoBehaviour {
 
 		// Position and rotation are rewritten from script, so physics only moves x and y and only
 		// the clamped pitch survives.
-		myT.position = new Vector3 (pX, pY, 5.0f);
+		myT.position = new Vector3 (pX, pY, pZ0);
 		myT.rotation = Quaternion.Euler (angle, 90, 0);
 
 		if (useAccelerometer) {

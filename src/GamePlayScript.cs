@@ -448,7 +448,7 @@ public class GamePlayScript : MonoBehaviour
             // off the end. The wagons then follow the path the engine actually drove.
             if (t_x > pX[0])
             {
-                for (int i = 999; i > 0; i--)
+                for (int i = pX.Length - 1; i > 0; i--)
                 {
                     pX[i] = pX[i - 1];
                     pY[i] = pY[i - 1];
@@ -545,7 +545,7 @@ public class GamePlayScript : MonoBehaviour
         int i;
         float dt = Mathf.Abs(x - pX[0]), dt2;
         dt2 = dt;
-        for (i = 0; i < 1000; i++)
+        for (i = 0; i < pX.Length; i++)
         {
             dt = Mathf.Abs(x - pX[i]);
             if (dt < dt2)
@@ -892,7 +892,7 @@ public class GamePlayScript : MonoBehaviour
         double timeAmount = (DateTime.Now - maxPointTime).TotalSeconds;
         double minLimit = 9;
         double maxLimit = 9.5;
-        if (timeAmount >= 9)
+        if (timeAmount >= minLimit)
         {
             // Walks the half-second windows from 9 s upward while the index counts down: 9.0–9.5 s
             // shows frame 10 and 14.0–14.5 s shows frame 0. Needs at least 11 textures in
@@ -967,7 +967,7 @@ public class GamePlayScript : MonoBehaviour
         Material mat = rend.materials[0];
         mat.SetTexture("_MainTex", Resources.Load<Texture2D>(mainTx));
 
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < wheelsGO.Length; i++)
         {
             rend = wheelsGO[i].GetComponent<Renderer>();
             mat = rend.materials[0];
@@ -1000,8 +1000,8 @@ public class GamePlayScript : MonoBehaviour
             skyCar.transform.GetChild(14).gameObject,
             skyCar.transform.GetChild(15).gameObject,
         };
-        Transform[] wheelsTransform = new Transform[4];
-        for (int i = 0; i < 4; i++)
+        Transform[] wheelsTransform = new Transform[wheelsGO.Length];
+        for (int i = 0; i < wheelsGO.Length; i++)
         {
             wheelsTransform[i] = wheelsGO[i].transform;
         }
