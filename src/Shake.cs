@@ -32,16 +32,16 @@ public class Shake : MonoBehaviour {
 	void Update () {
 		now = Time.time;
 		
-		var iex  = 0f;
+		var ix  = 0f;
 		var iy = 0f;
 		
 		var divTime = (gameplayscript.endOfLevel)? ((now - t0) * 10.0f) : (now - t0);
 	 	
-		iex =  x0 + 50 * Mathf.Sin(divTime);
+		ix =  x0 + 50 * Mathf.Sin(divTime);
 		iy = y0 + 50 * Mathf.Sin(divTime / 3) * Mathf.Cos(divTime);
 		
 		me.transform.position = new Vector3(
-		 iex,
+		 ix,
 		 iy,
 		 z0
 		);

@@ -134,8 +134,8 @@ public class ShopScreen : OptionsAbstract
 		}
 
 		selectedCategory = "stages";
-		GameObject grupoBotoes1 = activeItems[2];
-		this.ResizeHierarchy(grupoBotoes1);
+		GameObject itemPanel = activeItems[2];
+		this.ResizeHierarchy(itemPanel);
 
 		Button bttnPrevious = activeItems[3].GetComponent<Button>();
 		bttnPrevious.onClick.AddListener(() => { ProceedPage(-1); } );
